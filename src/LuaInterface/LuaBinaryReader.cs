@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using LANRAREL.Common;
+using GNET.Common;
 
 namespace LuaInterface
 {
@@ -139,11 +139,11 @@ namespace LuaInterface
             // The first argument must be a userdata whose address is a key in objs that maps to an
             // Octets. Any other value ends up in the error branch below.
             IntPtr ubuf = LuaDLL.lua_touserdata(L, 1);
-            LANRAREL.Common.Octets obj = null;
+            GNET.Common.Octets obj = null;
             object o = null;
             if (LuaBinaryReader.objs.TryGetValue(ubuf.ToInt64(), out o))
             {
-                obj = (LANRAREL.Common.Octets)o;
+                obj = (GNET.Common.Octets)o;
             }
             else
             {

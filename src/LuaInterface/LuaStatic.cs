@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+
+namespace LuaInterface
+{
+    /// <summary>
+    /// The table of C# objects handed to Lua: each is a full userdata whose address keys its entry
+    /// in objs, with the metatable of the Lua class table that binds its type.
+    /// </summary>
+    public static class LuaStatic
+    {
+        public static readonly Dictionary<long, object> objs = new Dictionary<long, object>();
+
+        public static void addGameObject2Lua(IntPtr L, object obj, string typeName = null)
+        {
+            if (obj == null || (obj is UnityEngine.Object uo && !uo)) { LuaDLL.lua_pushnil(L); return; }
+            IntPtr udata = LuaDLL.lua_newuserdata(L, (UIntPtr)4);
+            objs[udata.ToInt64()] = obj;
+            LuaDLL.lua_getglobal(L, string.IsNullOrEmpty(typeName) ? obj.GetType().Name : typeName);
+            if (!LuaDLL.lua_istable(L, -1))
+            {
+                // A type with no bound class gets a plain metatable that only releases the entry.
+                LuaDLL.lua_pop(L, 1);
+                LuaDLL.lua_getfield(L, LuaIndexes.LUA_REGISTRYINDEX, "cs_plainmt");
+                if (LuaDLL.lua_isnil(L, -1))
+                {
+                    LuaDLL.lua_pop(L, 1);
+                    LuaDLL.lua_newtable(L);
+                    LuaDLL.lua_pushstdcallcfunction(L, GameObjectGC);
+                    LuaDLL.lua_setfield(L, -2, "__gc");
+                    LuaDLL.lua_pushvalue(L, -1);
+                    LuaDLL.lua_setfield(L, LuaIndexes.LUA_REGISTRYINDEX, "cs_plainmt");
+                }
+            }
+            LuaDLL.lua_setmetatable(L, -2);
+        }
+
+        [MonoPInvokeCallback(typeof(LuaCSFunction))]
+        public static int GameObjectGC(IntPtr L)
+        {
+            RemoveGameObject(LuaDLL.lua_touserdata(L, 1));
+            return 0;
+        }
+
+        [MonoPInvokeCallback(typeof(LuaCSFunction))]
+        public static int removeGameObjectFrameCache(IntPtr L)
+        {
+            RemoveGameObject(LuaDLL.lua_touserdata(L, 1));
+            return 0;
+        }
+
+        public static bool GetObj(IntPtr udata, out object obj)
+        {
+            return objs.TryGetValue(udata.ToInt64(), out obj);
+        }
+
+        public static void RemoveGameObject(IntPtr udata)
+        {
+            objs.Remove(udata.ToInt64());
+        }
+
+        /// <summary>Pushes msg followed by the Lua call stack (debug.traceback).</summary>
+        public static void traceback(IntPtr L, string msg)
+        {
+            LuaDLL.lua_getglobal(L, "debug");
+            LuaDLL.lua_getfield(L, -1, "traceback");
+            LuaDLL.lua_remove(L, -2);
+            LuaDLL.lua_pushstring(L, msg);
+            LuaDLL.lua_pushinteger(L, 2);
+            if (LuaDLL.lua_pcall(L, 2, 1, 0) != 0 || !LuaDLL.lua_isstring(L, -1))
+            {
+                LuaDLL.lua_pop(L, 1);
+                LuaDLL.lua_pushstring(L, msg);
+            }
+        }
+
+        /// <summary>Reads a table {x=, y=, z=} at idx; missing fields read as 0.</summary>
+        public static UnityEngine.Vector3 ReadVector3FromLua(IntPtr L, int idx)
+        {
+            if (idx < 0) idx = LuaDLL.lua_gettop(L) + idx + 1;
+            LuaDLL.lua_getfield(L, idx, "x");
+            LuaDLL.lua_getfield(L, idx, "y");
+            LuaDLL.lua_getfield(L, idx, "z");
+            UnityEngine.Vector3 v = new UnityEngine.Vector3((float)LuaDLL.lua_tonumber(L, -3),
+                (float)LuaDLL.lua_tonumber(L, -2), (float)LuaDLL.lua_tonumber(L, -1));
+            LuaDLL.lua_pop(L, 3);
+            return v;
+        }
+    }
+
+    public static class Funcs
+    {
+        /// <summary>The C# value at idx: a userdata's object, a string, a double, a bool, or null.</summary>
+        public static object GetObj(IntPtr L, int idx)
+        {
+            switch ((LuaTypes)LuaDLL.lua_type(L, idx))
+            {
+                case LuaTypes.LUA_TUSERDATA:
+                case LuaTypes.LUA_TLIGHTUSERDATA:
+                    LuaStatic.GetObj(LuaDLL.lua_touserdata(L, idx), out object obj);
+                    return obj;
+                case LuaTypes.LUA_TSTRING: return LuaDLL.lua_tostring(L, idx);
+                case LuaTypes.LUA_TNUMBER: return LuaDLL.lua_tonumber(L, idx);
+                case LuaTypes.LUA_TBOOLEAN: return LuaDLL.lua_toboolean(L, idx);
+                default: return null;
+            }
+        }
+    }
+
+    public struct LuaL_Reg
+    {
+        public string name;
+        public LuaCSFunction func;
+
+        public LuaL_Reg(string name, LuaCSFunction func)
+        {
+            this.name = name;
+            this.func = func;
+        }
+
+        /// <summary>Puts each function into the global table libName, made if it does not exist.</summary>
+        public static void LuaL_SetFuncs(IntPtr L, string libName, LuaL_Reg[] funcs)
+        {
+            LuaDLL.lua_getglobal(L, libName);
+            if (!LuaDLL.lua_istable(L, -1))
+            {
+                LuaDLL.lua_pop(L, 1);
+                LuaDLL.lua_newtable(L);
+                LuaDLL.lua_pushvalue(L, -1);
+                LuaDLL.lua_setglobal(L, libName);
+            }
+            foreach (LuaL_Reg reg in funcs)
+            {
+                LuaDLL.lua_pushstdcallcfunction(L, reg.func);
+                LuaDLL.lua_setfield(L, -2, reg.name);
+            }
+            LuaDLL.lua_pop(L, 1);
+        }
+    }
+
+    /// <summary>A byte buffer handed to Lua as "ByteArray".</summary>
+    public class ByteArray
+    {
+        public byte[] bytes;
+
+        public ByteArray(byte[] bytes) { this.bytes = bytes; }
+    }
+
+    /// <summary>64-bit integers travel to and from Lua as 8-byte little-endian strings.</summary>
+    public static class LuaUInt64
+    {
+        public static byte[] UInt64ToBytes(ulong v) { return BitConverter.GetBytes(v); }
+
+        public static ulong BytesToUInt64(byte[] b) { return BitConverter.ToUInt64(b, 0); }
+    }
+
+    public class LuaProfiler
+    {
+    }
+}

@@ -1,0 +1,92 @@
+// Stand-in for Unity's Resources and TextAsset: assets are files under
+// Application.streamingAssetsPath. An image gives a Texture2D, a text file a TextAsset, and a path
+// with neither stands for a prefab and gives a blank GameObject named after its last segment (kept
+// out of the scene, like a prefab asset; Instantiate it to get one in the scene).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        byte[] data;
+
+        public TextAsset() : this(new byte[0]) { }
+        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
+        internal TextAsset(byte[] bytes) { data = bytes; }
+
+        public byte[] bytes { get { return (byte[])data.Clone(); } }
+
+        public string text
+        {
+            get
+            {
+                int skip = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
+                return Encoding.UTF8.GetString(data, skip, data.Length - skip);
+            }
+        }
+
+        public override string ToString() { return text; }
+    }
+
+    public static class Resources
+    {
+        static readonly string[] imageExts = { ".png", ".jpg", ".jpeg", ".tga", ".bmp" };
+        static readonly string[] textExts = { ".txt", ".bytes", ".json" };
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+
+        // The same path gives the same asset until UnloadUnusedAssets (or PlayerLoop.Reset).
+        public static Object Load(string path)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            string key = path.Replace('\\', '/');
+            Object o;
+            if (cache.TryGetValue(key, out o) && o) return o;
+            o = LoadFile(key);
+            cache[key] = o;
+            return o;
+        }
+
+        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
+
+        public static void UnloadUnusedAssets() { cache.Clear(); }
+
+        internal static void ClearCache() { cache.Clear(); }
+
+        static Object LoadFile(string path)
+        {
+            string full = Path.Combine(Application.streamingAssetsPath, path);
+            string ext = Path.GetExtension(full).ToLowerInvariant();
+            if (File.Exists(full))
+                return Array.IndexOf(imageExts, ext) >= 0 ? Image(full, path) : Text(full, path);
+            foreach (string e in new[] { ".png", ".jpg" })
+                if (File.Exists(full + e)) return Image(full + e, path);
+            foreach (string e in textExts)
+                if (File.Exists(full + e)) return Text(full + e, path);
+            string last = path.TrimEnd('/');
+            last = last.Substring(last.LastIndexOf('/') + 1);
+            return new GameObject(last, false);
+        }
+
+        static Object Image(string file, string path)
+        {
+            Texture2D tex = new Texture2D(0, 0);
+            if (!tex.LoadImage(File.ReadAllBytes(file)))
+            {
+                Debug.LogError("Resources.Load: can't decode image " + file);
+                return null;
+            }
+            tex.name = Path.GetFileNameWithoutExtension(path);
+            return tex;
+        }
+
+        static Object Text(string file, string path)
+        {
+            TextAsset t = new TextAsset(File.ReadAllBytes(file));
+            t.name = Path.GetFileNameWithoutExtension(path);
+            return t;
+        }
+    }
+}
