@@ -85,6 +85,8 @@ end";
         LuaFileStream.Register(L);
         LuaStreamReader.Register(L);
         LuaStreamWriter.Register(L);
+        LuaGCloudVoice.Register(L);
+        LuaIGCloudVoice.Register(L);
 
         LuaBinaryReader.SetMtLink(L);
         LuaBinaryWriter.SetMtLink(L);
@@ -99,5 +101,7 @@ end";
         LuaFileStream.SetMtLink(L);
         LuaStreamReader.SetMtLink(L);
         LuaStreamWriter.SetMtLink(L);
+        LuaGCloudVoice.SetMtLink(L);
+        LuaIGCloudVoice.SetMtLink(L);
     }
 }

@@ -16,7 +16,14 @@ namespace LuaInterface
             if (obj == null || (obj is UnityEngine.Object uo && !uo)) { LuaDLL.lua_pushnil(L); return; }
             IntPtr udata = LuaDLL.lua_newuserdata(L, (UIntPtr)4);
             objs[udata.ToInt64()] = obj;
-            LuaDLL.lua_getglobal(L, string.IsNullOrEmpty(typeName) ? obj.GetType().Name : typeName);
+            if (string.IsNullOrEmpty(typeName)) typeName = obj.GetType().Name;
+            LuaDLL.lua_getglobal(L, typeName);
+            // A runtime type with no bound class of its own takes that of its nearest bound base.
+            for (Type t = obj.GetType().BaseType; !LuaDLL.lua_istable(L, -1) && t != null && typeName == obj.GetType().Name; t = t.BaseType)
+            {
+                LuaDLL.lua_pop(L, 1);
+                LuaDLL.lua_getglobal(L, t.Name);
+            }
             if (!LuaDLL.lua_istable(L, -1))
             {
                 // A type with no bound class gets a plain metatable that only releases the entry.

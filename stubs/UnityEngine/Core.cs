@@ -69,6 +69,9 @@ namespace UnityEngine
 
         internal Object CloneRaw() { return (Object)MemberwiseClone(); }
 
+        // Instantiate copies memberwise; a type holding a collection copies it here.
+        internal virtual void OnCloned() { }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -82,6 +85,7 @@ namespace UnityEngine
                 return (T)(Object)clone.components[index];
             }
             Object copy = original.CloneRaw();
+            copy.OnCloned();
             copy.name = original.name + "(Clone)";
             return (T)copy;
         }
@@ -112,7 +116,7 @@ namespace UnityEngine
                 return;
             }
             if (go != null) go.components.Remove(this);
-            (this as MonoBehaviour)?.Call(MonoBehaviour.Msg.OnDestroy);
+            (this as MonoBehaviour)?.NotifyDestroy();
             destroyed = true;
         }
     }
@@ -154,8 +158,6 @@ namespace UnityEngine
             }
         }
 
-        internal bool Has(Msg msg) { return Messages(GetType())[(int)msg] != null; }
-
         internal void Call(Msg msg)
         {
             if (handlers == null)
@@ -171,7 +173,10 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e); }
         }
 
-        internal void ResetMessages() { handlers = null; awoken = false; started = false; }
+        internal override void OnCloned() { handlers = null; awoken = false; started = false; }
+
+        // OnDestroy only reaches components that were awoken.
+        internal void NotifyDestroy() { if (awoken && !destroyed) Call(Msg.OnDestroy); }
 
         internal void AwakeOnce()
         {
@@ -320,7 +325,7 @@ namespace UnityEngine
                 child.go.DestroyNow();
             foreach (Component c in components.ToArray())
             {
-                (c as MonoBehaviour)?.Call(MonoBehaviour.Msg.OnDestroy);
+                (c as MonoBehaviour)?.NotifyDestroy();
                 c.destroyed = true;
             }
             if (tr.parent != null) tr.parent.children.Remove(tr);
@@ -356,7 +361,7 @@ namespace UnityEngine
             {
                 if (c is Transform) continue;
                 Component cc = (Component)c.CloneRaw();
-                (cc as MonoBehaviour)?.ResetMessages();
+                cc.OnCloned();
                 copy.Attach(cc);
             }
             foreach (Transform child in src.tr.children)

@@ -32,7 +32,9 @@ namespace UnityEngine
             public Vector3 velocity { get; set; }
         }
 
-        readonly List<Particle> particles = new List<Particle>();
+        List<Particle> particles = new List<Particle>();
+
+        internal override void OnCloned() { particles = new List<Particle>(particles); }
 
         public float startDelay { get; set; }
         public bool isPlaying { get; private set; }

@@ -61,7 +61,7 @@ namespace UnityEngine
         }
 
         // Destroys every GameObject and clears the scene, Time, pending Destroys, the Resources cache
-        // and the Input feed.
+        // the Input feed and NGUI's UICamera statics.
         public static void Reset()
         {
             foreach (GameObject g in GameObject.scene.ToArray())
@@ -74,6 +74,8 @@ namespace UnityEngine
             Time.time = 0f;
             Time.frameCount = 0;
             Input.ResetAll();
+            global::UICamera.currentCamera = null;
+            global::UICamera.hoveredObject = null;
         }
 
         static bool Runnable(MonoBehaviour mb)

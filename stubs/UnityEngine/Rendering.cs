@@ -30,6 +30,8 @@ namespace UnityEngine
     {
         Color[] pixels;
 
+        internal override void OnCloned() { pixels = (Color[])pixels.Clone(); }
+
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
@@ -178,6 +180,8 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] positions = new Vector3[0];
+
+        internal override void OnCloned() { positions = (Vector3[])positions.Clone(); }
 
         public bool useWorldSpace { get; set; } = true;
         public float startWidth { get; private set; } = 1f;

@@ -185,7 +185,7 @@ namespace UnityEngine
         {
             deg %= 360f;
             if (deg < 0f) deg += 360f;
-            return deg >= 360f ? 0f : deg;
+            return deg >= 360f ? 0f : deg + 0f;
         }
 
         public override bool Equals(object o)

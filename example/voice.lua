@@ -1,0 +1,17 @@
+-- Voice chat from Lua on the SDK stand-in: each call prints the code the engine answers.
+local v = GCloudVoice.GetEngine()
+print("JoinTeamRoom before Init:", v:JoinTeamRoom("room1", 5000))
+print("SetAppInfo:", v:SetAppInfo("app", "key", "player1"))
+print("Init:", v:Init())
+print("SetMode RealTime:", v:SetMode(GCloudVoiceMode.RealTime))
+print("OpenMic before joining:", v:OpenMic())
+print("JoinTeamRoom:", v:JoinTeamRoom("room1", 5000))
+print("OpenMic:", v:OpenMic())
+print("OpenSpeaker:", v:OpenSpeaker())
+print("QuitRoom:", v:QuitRoom("room1", 5000))
+print("SetMode Messages:", v:SetMode(GCloudVoiceMode.Messages))
+local file = (os.getenv("TMPDIR") or "/tmp") .. "/example_out/voice.wav"
+print("StartRecording:", v:StartRecording(file))
+print("StopRecording:", v:StopRecording())
+print("recorded file on disk:", io.open(file, "rb") ~= nil)
+print("same engine twice:", GCloudVoice.GetEngine():Init() == GCloudVoiceErr.GCLOUD_VOICE_SUCC)
