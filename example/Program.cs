@@ -19,6 +19,15 @@ static class Program
 
         new GameObject("GameInst").AddComponent<ECGameInst>().EntryLuaFile = args[0];
 
+        // The main camera, the host player the camera controller looks for by name, and the UI camera.
+        GameObject mainCamera = new GameObject("Main Camera");
+        mainCamera.tag = "MainCamera";
+        mainCamera.AddComponent<Camera>();
+        new GameObject("HostPlayer");
+        GameObject uiCamera = new GameObject("UICamera");
+        UICamera.currentCamera = uiCamera.AddComponent<Camera>();
+        uiCamera.AddComponent<UICamera>();
+
         for (int i = 0; i < frames; i++)
         {
             string line = Console.IsInputRedirected ? Console.ReadLine() : null;
