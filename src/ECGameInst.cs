@@ -44,6 +44,7 @@ end";
     void Awake()
     {
         Instance = this;
+        gameObject.AddComponent<FxCacheMan>();
     }
 
     void Start()
@@ -87,6 +88,12 @@ end";
         LuaStreamWriter.Register(L);
         LuaGCloudVoice.Register(L);
         LuaIGCloudVoice.Register(L);
+        LuaFxCacheMan.Register(L);
+        LuaFxOne.Register(L);
+        LuaPropertyBinding.Register(L);
+        LuaECUIInput.Register(L);
+        LuaECSubObjSkill.Register(L);
+        LuaECSkillMoveJumpInfo.Register(L);
 
         LuaBinaryReader.SetMtLink(L);
         LuaBinaryWriter.SetMtLink(L);
@@ -103,5 +110,11 @@ end";
         LuaStreamWriter.SetMtLink(L);
         LuaGCloudVoice.SetMtLink(L);
         LuaIGCloudVoice.SetMtLink(L);
+        LuaFxCacheMan.SetMtLink(L);
+        LuaFxOne.SetMtLink(L);
+        LuaPropertyBinding.SetMtLink(L);
+        LuaECUIInput.SetMtLink(L);
+        LuaECSubObjSkill.SetMtLink(L);
+        LuaECSkillMoveJumpInfo.SetMtLink(L);
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using LuaInterface;
 using Object = UnityEngine.Object;
 using ValueType = System.ValueType;
-using Slua;
 using EC;
 
 namespace LuaInterface
