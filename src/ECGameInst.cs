@@ -58,6 +58,7 @@ end";
 
     void Update()
     {
+        WebJobs.Tick();
     }
 
     void OnDestroy()
