@@ -59,6 +59,7 @@ end";
 
     void Update()
     {
+        WebJobs.Tick();
     }
 
     void OnDestroy()
