@@ -87,6 +87,13 @@ end";
         LuaStreamWriter.Register(L);
         LuaGCloudVoice.Register(L);
         LuaIGCloudVoice.Register(L);
+        LuaPixelPainter.Register(L);
+        LuaLight.Register(L);
+        LuaLineRenderer.Register(L);
+        LuaParticleSystem.Register(L);
+        LuaMainPostCamera.Register(L);
+        LuaDynamicObj.Register(L);
+        LuaLinearMotor.Register(L);
 
         LuaBinaryReader.SetMtLink(L);
         LuaBinaryWriter.SetMtLink(L);
@@ -103,5 +110,12 @@ end";
         LuaStreamWriter.SetMtLink(L);
         LuaGCloudVoice.SetMtLink(L);
         LuaIGCloudVoice.SetMtLink(L);
+        LuaPixelPainter.SetMtLink(L);
+        LuaLight.SetMtLink(L);
+        LuaLineRenderer.SetMtLink(L);
+        LuaParticleSystem.SetMtLink(L);
+        LuaMainPostCamera.SetMtLink(L);
+        LuaDynamicObj.SetMtLink(L);
+        LuaLinearMotor.SetMtLink(L);
     }
 }
