@@ -1,4 +1,5 @@
 using System;
+using LuaInterface;
 using UnityEngine;
 
 /// <summary>
@@ -17,7 +18,7 @@ static class Program
         }
         int frames = args.Length > 1 ? int.Parse(args[1]) : 1;
 
-        new GameObject("GameInst").AddComponent<ECGameInst>().EntryLuaFile = args[0];
+        new GameObject("GameInst").AddComponent<ECGameInst>();
 
         // The main camera, the host player the camera controller looks for by name, and the UI camera.
         GameObject mainCamera = new GameObject("Main Camera");
@@ -27,6 +28,28 @@ static class Program
         GameObject uiCamera = new GameObject("UICamera");
         UICamera.currentCamera = uiCamera.AddComponent<Camera>();
         uiCamera.AddComponent<UICamera>();
+
+        // The main camera renders with a second camera; the UI camera is orthographic with one world
+        // unit per screen pixel; the drawing pad (512x512 pixels on a 512x512 widget) sits in its
+        // middle; the back key goes to ShowQuitTips.
+        GameObject postCamera = new GameObject("Post Camera");
+        postCamera.transform.SetParent(mainCamera.transform);
+        mainCamera.AddComponent<MainPostCamera>().postCam = postCamera.AddComponent<Camera>();
+        UICamera.currentCamera.orthographic = true;
+        UICamera.currentCamera.orthographicSize = Screen.height / 2f;
+        GameObject pad = new GameObject("Pad");
+        pad.transform.SetParent(uiCamera.transform);
+        UITexture padTexture = pad.AddComponent<UITexture>();
+        padTexture.width = padTexture.height = 512;
+        PixelPainter painter = pad.AddComponent<PixelPainter>();
+        new GameObject("QuitTips").AddComponent<ShowQuitTips>();
+
+        // The start frame: ECGameInst starts the Lua state and the pad its canvas; then the pad is
+        // handed to Lua as global painter and the entry file runs, so it finds painter there.
+        PlayerLoop.RunFrame(0f);
+        LuaStatic.addGameObject2Lua(wLua.L.L, painter, "PixelPainter");
+        LuaDLL.lua_setglobal(wLua.L.L, "painter");
+        wLua.L.DoFile(args[0]);
 
         for (int i = 0; i < frames; i++)
         {
