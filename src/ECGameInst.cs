@@ -95,6 +95,13 @@ end";
         LuaECUIInput.Register(L);
         LuaECSubObjSkill.Register(L);
         LuaECSkillMoveJumpInfo.Register(L);
+        LuaPixelPainter.Register(L);
+        LuaLight.Register(L);
+        LuaLineRenderer.Register(L);
+        LuaParticleSystem.Register(L);
+        LuaMainPostCamera.Register(L);
+        LuaDynamicObj.Register(L);
+        LuaLinearMotor.Register(L);
 
         LuaBinaryReader.SetMtLink(L);
         LuaBinaryWriter.SetMtLink(L);
@@ -117,5 +124,12 @@ end";
         LuaECUIInput.SetMtLink(L);
         LuaECSubObjSkill.SetMtLink(L);
         LuaECSkillMoveJumpInfo.SetMtLink(L);
+        LuaPixelPainter.SetMtLink(L);
+        LuaLight.SetMtLink(L);
+        LuaLineRenderer.SetMtLink(L);
+        LuaParticleSystem.SetMtLink(L);
+        LuaMainPostCamera.SetMtLink(L);
+        LuaDynamicObj.SetMtLink(L);
+        LuaLinearMotor.SetMtLink(L);
     }
 }
