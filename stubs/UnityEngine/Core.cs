@@ -40,7 +40,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object o = other as Object;
-            if (ReferenceEquals(other, null) || o != null) return this == o;
+            if (ReferenceEquals(other, null) || !ReferenceEquals(o, null)) return this == o;
             return false;
         }
 
