@@ -10,6 +10,9 @@ public class ECGameInst : MonoBehaviour
 {
     public static ECGameInst Instance { get; private set; }
 
+    /// <summary>The server's clock.</summary>
+    public ECTimeManager TimeMgr { get; private set; }
+
     /// <summary>The entry Lua file that Start runs.</summary>
     public string EntryLuaFile;
 
@@ -44,6 +47,7 @@ end";
     void Awake()
     {
         Instance = this;
+        TimeMgr = new ECTimeManager();
     }
 
     void Start()
