@@ -27,6 +27,7 @@ static class Program
         GameObject uiCamera = new GameObject("UICamera");
         UICamera.currentCamera = uiCamera.AddComponent<Camera>();
         uiCamera.AddComponent<UICamera>();
+        mainCamera.AddComponent<MainCamera>();
 
         for (int i = 0; i < frames; i++)
         {

@@ -87,6 +87,7 @@ end";
         LuaStreamWriter.Register(L);
         LuaGCloudVoice.Register(L);
         LuaIGCloudVoice.Register(L);
+        LuaMainCamera.Register(L);
 
         LuaBinaryReader.SetMtLink(L);
         LuaBinaryWriter.SetMtLink(L);
@@ -103,5 +104,6 @@ end";
         LuaStreamWriter.SetMtLink(L);
         LuaGCloudVoice.SetMtLink(L);
         LuaIGCloudVoice.SetMtLink(L);
+        LuaMainCamera.SetMtLink(L);
     }
 }
