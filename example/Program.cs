@@ -28,6 +28,7 @@ static class Program
         GameObject uiCamera = new GameObject("UICamera");
         UICamera.currentCamera = uiCamera.AddComponent<Camera>();
         uiCamera.AddComponent<UICamera>();
+        mainCamera.AddComponent<MainCamera>();
 
         // The main camera renders with a second camera; the UI camera is orthographic with one world
         // unit per screen pixel; the drawing pad (512x512 pixels on a 512x512 widget) sits in its

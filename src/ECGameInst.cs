@@ -106,6 +106,7 @@ end";
         LuaMainPostCamera.Register(L);
         LuaDynamicObj.Register(L);
         LuaLinearMotor.Register(L);
+        LuaMainCamera.Register(L);
 
         LuaBinaryReader.SetMtLink(L);
         LuaBinaryWriter.SetMtLink(L);
@@ -135,5 +136,6 @@ end";
         LuaMainPostCamera.SetMtLink(L);
         LuaDynamicObj.SetMtLink(L);
         LuaLinearMotor.SetMtLink(L);
+        LuaMainCamera.SetMtLink(L);
     }
 }
