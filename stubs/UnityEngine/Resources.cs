@@ -2,6 +2,7 @@
 // Application.streamingAssetsPath. An image gives a Texture2D, a text file a TextAsset, and a path
 // with neither stands for a prefab and gives a blank GameObject named after its last segment (kept
 // out of the scene, like a prefab asset; Instantiate it to get one in the scene).
+// A .wav file gives an AudioClip.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,6 +60,8 @@ namespace UnityEngine
         {
             string full = Path.Combine(Application.streamingAssetsPath, path);
             string ext = Path.GetExtension(full).ToLowerInvariant();
+            if (ext == ".wav" && File.Exists(full)) return Sound(full, path);
+            if (File.Exists(full + ".wav")) return Sound(full + ".wav", path);
             if (File.Exists(full))
                 return Array.IndexOf(imageExts, ext) >= 0 ? Image(full, path) : Text(full, path);
             foreach (string e in new[] { ".png", ".jpg" })
@@ -80,6 +83,13 @@ namespace UnityEngine
             }
             tex.name = Path.GetFileNameWithoutExtension(path);
             return tex;
+        }
+
+        static Object Sound(string file, string path)
+        {
+            AudioClip clip = AudioClip.FromWav(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(path));
+            if (clip == null) Debug.LogError("Resources.Load: can't read sound " + file);
+            return clip;
         }
 
         static Object Text(string file, string path)
