@@ -43,6 +43,8 @@ static class Program
         padTexture.width = padTexture.height = 512;
         PixelPainter painter = pad.AddComponent<PixelPainter>();
         new GameObject("QuitTips").AddComponent<ShowQuitTips>();
+        // The assets folder is Assets next to the entry file.
+        Application.streamingAssetsPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(args[0])), "Assets");
 
         // The start frame: ECGameInst starts the Lua state and the pad its canvas; then the pad is
         // handed to Lua as global painter and the entry file runs, so it finds painter there.

@@ -64,6 +64,7 @@ end";
     void Update()
     {
         WebJobs.Tick();
+        ResCache.Tick();
     }
 
     void OnDestroy()

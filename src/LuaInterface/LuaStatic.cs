@@ -81,6 +81,20 @@ namespace LuaInterface
             }
         }
 
+        /// <summary>The first GameObject named name below root, searched depth-first; null if none.</summary>
+        public static UnityEngine.GameObject FindChild(UnityEngine.GameObject root, string name)
+        {
+            UnityEngine.Transform t = root.transform;
+            for (int i = 0; i < t.childCount; i++)
+            {
+                UnityEngine.GameObject child = t.GetChild(i).gameObject;
+                if (child.name == name) return child;
+                child = FindChild(child, name);
+                if (child != null) return child;
+            }
+            return null;
+        }
+
         /// <summary>Reads a table {x=, y=, z=} at idx; missing fields read as 0.</summary>
         public static UnityEngine.Vector3 ReadVector3FromLua(IntPtr L, int idx)
         {
