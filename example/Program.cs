@@ -43,12 +43,31 @@ static class Program
         padTexture.width = padTexture.height = 512;
         PixelPainter painter = pad.AddComponent<PixelPainter>();
         new GameObject("QuitTips").AddComponent<ShowQuitTips>();
+        // The ground the host walks on: a box with its top at 0 over x and z in -20..20, and a step
+        // with its top at 1 over x 4..8, z -2..2.
+        GameObject ground = new GameObject("Ground");
+        ground.transform.position = new Vector3(0, -0.5f, 0);
+        ground.AddComponent<BoxCollider>().size = new Vector3(40, 1, 40);
+        GameObject step = new GameObject("Step");
+        step.transform.position = new Vector3(6, 0.5f, 0);
+        step.AddComponent<BoxCollider>().size = new Vector3(4, 1, 4);
 
         // The start frame: ECGameInst starts the Lua state and the pad its canvas; then the pad is
         // handed to Lua as global painter and the entry file runs, so it finds painter there.
         PlayerLoop.RunFrame(0f);
         LuaStatic.addGameObject2Lua(wLua.L.L, painter, "PixelPainter");
         LuaDLL.lua_setglobal(wLua.L.L, "painter");
+        LuaStatic.addGameObject2Lua(wLua.L.L, GameObject.Find("HostPlayer"), "GameObject");
+        LuaDLL.lua_setglobal(wLua.L.L, "host");
+        // Until GameUtil joins the start, the host registers the GameUtil functions the examples use.
+        LuaCSFunction[] gameUtil = {
+            GameLuaInterface.AddECObjectComponent, GameLuaInterface.AddMoveBehavior, GameLuaInterface.AddHPMoveBehavior,
+            GameLuaInterface.AddJumpBehavior, GameLuaInterface.AddChargeBehavior, GameLuaInterface.FindChargeBehavior,
+            GameLuaInterface.ChangeChargeTargetPos, GameLuaInterface.RemoveChargeBehavior, GameLuaInterface.RawGetPosition,
+            GameLuaInterface.AddTimer, GameLuaInterface.AddGlobalTimer, GameLuaInterface.GetTotalTimerCount, GameLuaInterface.PauseTrigger,
+            GameLuaInterface.GetSupportPlaneHeight, GameLuaInterface.AddRegion, GameLuaInterface.GetSpecialRegion,
+        };
+        LuaL_Reg.LuaL_SetFuncs(wLua.L.L, "GameUtil", Array.ConvertAll(gameUtil, f => new LuaL_Reg(f.Method.Name, f)));
         wLua.L.DoFile(args[0]);
 
         for (int i = 0; i < frames; i++)

@@ -64,6 +64,12 @@ end";
     void Update()
     {
         WebJobs.Tick();
+        TimerMan.Tick(Time.deltaTime);
+    }
+
+    void LateUpdate()
+    {
+        TimerMan.LateTick(Time.deltaTime);
     }
 
     void OnDestroy()

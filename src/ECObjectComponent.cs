@@ -17,12 +17,52 @@ public class ECObjectComponent : MonoBehaviour
 
     readonly List<HudText> hudTexts = new List<HudText>();
 
+    /// <summary>While false, SetHudTextString shows nothing (GameUtil.EnableHudText).</summary>
+    public static bool HudTextEnabled = true;
+
+    static int lastBehaviorId;
+
+    /// <summary>The object's move and turn actions, run each frame.</summary>
+    public readonly List<ObjBehavior> Behaviors = new List<ObjBehavior>();
+
+    Transform transObject;
+
+    /// <summary>The Transform the behaviours move: the object's own unless another is set.</summary>
+    public Transform TransObject
+    {
+        get { return transObject ? transObject : transform; }
+        set { transObject = value; }
+    }
+
+    /// <summary>Adds b under a new id and returns the id.</summary>
+    public int AddBehavior(ObjBehavior b)
+    {
+        b.Id = ++lastBehaviorId;
+        Behaviors.Add(b);
+        return b.Id;
+    }
+
+    public ObjBehavior Find(ObjBehaviorKind kind)
+    {
+        return Behaviors.Find(b => b.Kind == kind);
+    }
+
+    /// <summary>Removes behaviour id, its callback uncalled.</summary>
+    public void Remove(int id)
+    {
+        ObjBehavior b = Behaviors.Find(x => x.Id == id);
+        if (b == null) return;
+        Behaviors.Remove(b);
+        b.Finish(false);
+    }
+
     /// <summary>
     /// Floats text over the object in the named font for duration seconds: scrolling from the
     /// object to destPos (relative to it) when isScroll, else shown at destPos; then gone.
     /// </summary>
     public void SetHudTextString(string text, string fontName, int effectStyle, float fontSize, Vector3 destPos, float duration, bool isScroll)
     {
+        if (!HudTextEnabled) return;
         GameObject go = new GameObject("HudText");
         go.transform.SetParent(transform, false);
         go.transform.localPosition = isScroll ? Vector3.zero : destPos;
@@ -36,7 +76,19 @@ public class ECObjectComponent : MonoBehaviour
 
     void Update()
     {
+        UpdateBehaviors(Time.deltaTime);
         UpdateHudTexts(Time.deltaTime);
+    }
+
+    // Each behaviour moves TransObject one frame; a finished one is dropped, then called back.
+    void UpdateBehaviors(float dt)
+    {
+        foreach (ObjBehavior b in Behaviors.ToArray())
+        {
+            if (!Behaviors.Contains(b) || !b.Tick(TransObject, dt)) continue;
+            Behaviors.Remove(b);
+            b.Finish(true);
+        }
     }
 
     void UpdateHudTexts(float dt)
@@ -55,11 +107,13 @@ public class ECObjectComponent : MonoBehaviour
         }
     }
 
-    /// <summary>Back to the starting state: no HUD text.</summary>
+    /// <summary>Back to the starting state: no HUD text, no behaviours (their callbacks uncalled).</summary>
     public void ResetInfo()
     {
         foreach (HudText h in hudTexts)
             if (h.label) Destroy(h.label.gameObject);
         hudTexts.Clear();
+        foreach (ObjBehavior b in Behaviors.ToArray())
+            Remove(b.Id);
     }
 }
