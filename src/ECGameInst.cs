@@ -65,6 +65,12 @@ end";
     {
         WebJobs.Tick();
         ResCache.Tick();
+        TimerMan.Tick(Time.deltaTime);
+    }
+
+    void LateUpdate()
+    {
+        TimerMan.LateTick(Time.deltaTime);
     }
 
     void OnDestroy()
