@@ -89,6 +89,7 @@ namespace UnityEngine
         public static string version { get { return "1.0.0"; } }
         public static bool isEditor { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
     }
 
     public static class SleepTimeout
