@@ -17,6 +17,8 @@ static class Program
             return 2;
         }
         int frames = args.Length > 1 ? int.Parse(args[1]) : 1;
+        // The assets folder (the build settings are there) ships next to the program.
+        Application.streamingAssetsPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets");
 
         new GameObject("GameInst").AddComponent<ECGameInst>();
 
@@ -28,6 +30,13 @@ static class Program
         GameObject uiCamera = new GameObject("UICamera");
         UICamera.currentCamera = uiCamera.AddComponent<Camera>();
         uiCamera.AddComponent<UICamera>();
+        // A cooldown icon and a countdown label on the UI, handed to Lua as cdIcon and cdTime.
+        GameObject cdIcon = new GameObject("CoolDownIcon");
+        cdIcon.transform.SetParent(uiCamera.transform);
+        cdIcon.AddComponent<UISprite>();
+        GameObject cdTime = new GameObject("CountDownTime");
+        cdTime.transform.SetParent(uiCamera.transform);
+        cdTime.AddComponent<UILabel>();
 
         // The main camera renders with a second camera; the UI camera is orthographic with one world
         // unit per screen pixel; the drawing pad (512x512 pixels on a 512x512 widget) sits in its
@@ -49,6 +58,10 @@ static class Program
         PlayerLoop.RunFrame(0f);
         LuaStatic.addGameObject2Lua(wLua.L.L, painter, "PixelPainter");
         LuaDLL.lua_setglobal(wLua.L.L, "painter");
+        LuaStatic.addGameObject2Lua(wLua.L.L, cdIcon, "GameObject");
+        LuaDLL.lua_setglobal(wLua.L.L, "cdIcon");
+        LuaStatic.addGameObject2Lua(wLua.L.L, cdTime, "GameObject");
+        LuaDLL.lua_setglobal(wLua.L.L, "cdTime");
         wLua.L.DoFile(args[0]);
 
         for (int i = 0; i < frames; i++)

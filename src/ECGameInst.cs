@@ -64,6 +64,8 @@ end";
     void Update()
     {
         WebJobs.Tick();
+        DebugStat.Tick();
+        ShakeDetector.Tick();
     }
 
     void OnDestroy()

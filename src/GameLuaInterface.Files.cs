@@ -28,6 +28,7 @@ public partial class GameLuaInterface
 			return 1;
 		}
 
+		DebugStat.LogIo("mkdir", lDLL.lua_tostring(L, 1));
 		CreateDirectoryForFile(lDLL.lua_tostring(L, 1));
 		return 0;
 	}
@@ -50,6 +51,7 @@ public partial class GameLuaInterface
 			return 1;
 		}
 
+		DebugStat.LogIo("exists", lDLL.lua_tostring(L, 1));
 		lDLL.lua_pushboolean(L, File.Exists(lDLL.lua_tostring(L, 1)));
 		return 1;
 	}
@@ -66,6 +68,7 @@ public partial class GameLuaInterface
 		}
 
 		string file = lDLL.lua_tostring(L, 1);
+		DebugStat.LogIo("read", file);
 		if (!File.Exists(file))
 		{
 			lDLL.lua_pushnil(L);
@@ -86,6 +89,7 @@ public partial class GameLuaInterface
 			return 1;
 		}
 
+		DebugStat.LogIo("delete", lDLL.lua_tostring(L, 1));
 		File.Delete(lDLL.lua_tostring(L, 1));
 		return 0;
 	}
@@ -101,6 +105,7 @@ public partial class GameLuaInterface
 			return 1;
 		}
 
+		DebugStat.LogIo("getatime", lDLL.lua_tostring(L, 1));
 		lDLL.lua_pushnumber(L, (File.GetLastAccessTimeUtc(lDLL.lua_tostring(L, 1)) - UnixEpoch).TotalSeconds);
 		return 1;
 	}
@@ -121,6 +126,7 @@ public partial class GameLuaInterface
 			return 1;
 		}
 
+		DebugStat.LogIo("setatime", lDLL.lua_tostring(L, 1));
 		File.SetLastAccessTimeUtc(lDLL.lua_tostring(L, 1), UnixEpoch.AddSeconds(lDLL.lua_tonumber(L, 2)));
 		return 0;
 	}
@@ -173,6 +179,7 @@ public partial class GameLuaInterface
 				// A file that cannot be written is a failed download.
 				try
 				{
+					DebugStat.LogIo("write", file);
 					CreateDirectoryForFile(file);
 					File.WriteAllBytes(file, body);
 				}
@@ -206,6 +213,7 @@ public partial class GameLuaInterface
 			return 1;
 		}
 
+		DebugStat.LogIo("read", lDLL.lua_tostring(L, 2));
 		byte[] bytes = File.ReadAllBytes(lDLL.lua_tostring(L, 2));
 		WebJobs.Post(lDLL.lua_tostring(L, 1), bytes, WebCallback(L, 3, true));
 		return 0;

@@ -18,6 +18,7 @@ public partial class GameLuaInterface
 		}
 
 		string file = lDLL.lua_tostring(L, 1);
+		DebugStat.LogIo("write", file);
 		CreateDirectoryForFile(file);
 		ProtoRecorder.Writer?.Dispose();
 		ProtoRecorder.Writer = new BinaryWriter(File.Create(file));
@@ -79,6 +80,7 @@ public partial class GameLuaInterface
 		}
 
 		ProtoRecorder.Reader?.Dispose();
+		DebugStat.LogIo("read", lDLL.lua_tostring(L, 1));
 		ProtoRecorder.Reader = new BinaryReader(File.OpenRead(lDLL.lua_tostring(L, 1)));
 		ProtoRecorder.Pending = null;
 		return 0;
@@ -145,6 +147,7 @@ public partial class GameLuaInterface
 			return 1;
 		}
 
+		DebugStat.LogIo("read", ProtoRecorder.LastFile);
 		byte[] bytes = File.ReadAllBytes(ProtoRecorder.LastFile);
 		WebJobs.Post(lDLL.lua_tostring(L, 1), bytes, WebCallback(L, 2, false));
 		return 0;

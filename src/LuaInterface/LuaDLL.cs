@@ -8,6 +8,21 @@ namespace LuaInterface
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate int LuaCSFunction(IntPtr L);
 
+    /// <summary>A debug hook (lua_sethook): called by Lua with the state and its lua_Debug record.</summary>
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void LuaHook(IntPtr L, IntPtr ar);
+
+    /// <summary>Lua 5.1's lua_Debug; lua_getinfo fills the fields its "what" letters name.</summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+    public struct lua_Debug
+    {
+        public int eventCode;
+        public IntPtr name, namewhat, what, source;
+        public int currentline, nups, linedefined, lastlinedefined;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 60)] public string short_src;
+        int i_ci;
+    }
+
     [AttributeUsage(AttributeTargets.Method)]
     public class MonoPInvokeCallbackAttribute : Attribute
     {
@@ -82,6 +97,8 @@ namespace LuaInterface
         [DllImport(LIB)] public static extern void luaL_unref(IntPtr L, int t, int reference);
         [DllImport(LIB)] public static extern int lua_next(IntPtr L, int idx);
         [DllImport(LIB)] public static extern int lua_gc(IntPtr L, int what, int data);
+        [DllImport(LIB)] public static extern int lua_sethook(IntPtr L, LuaHook f, int mask, int count);
+        [DllImport(LIB)] public static extern int lua_getinfo(IntPtr L, string what, IntPtr ar);
 
         public static int luaL_loadbuffer(IntPtr L, string chunk, string name)
         {

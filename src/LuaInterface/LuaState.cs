@@ -4,7 +4,7 @@ using System.Text;
 
 namespace LuaInterface
 {
-    /// <summary>One Lua state with the standard libraries; print goes to UnityEngine.Debug.Log.</summary>
+    /// <summary>One Lua state with the standard libraries; print goes to UnityEngine.Debug.Log while DebugStat.LuaOn.</summary>
     public class LuaState
     {
         public IntPtr L { get; private set; }
@@ -20,6 +20,7 @@ namespace LuaInterface
         [MonoPInvokeCallback(typeof(LuaCSFunction))]
         static int print(IntPtr L)
         {
+            if (!DebugStat.LuaOn) return 0;
             int n = LuaDLL.lua_gettop(L);
             StringBuilder sb = new StringBuilder();
             LuaDLL.lua_getglobal(L, "tostring");

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
 
 namespace LuaInterface
 {
@@ -161,7 +163,86 @@ namespace LuaInterface
         public static ulong BytesToUInt64(byte[] b) { return BitConverter.ToUInt64(b, 0); }
     }
 
+    /// <summary>
+    /// Times Lua functions through a call/return hook: per function ("chunk:line" where it is defined), its calls
+    /// and the milliseconds from call to return. Stop logs "function calls ms", largest time first.
+    /// </summary>
     public class LuaProfiler
     {
+        const int LUA_HOOKCALL = 0, LUA_HOOKTAILRET = 4, LUA_MASKCALL = 1, LUA_MASKRET = 2;
+
+        class Entry { public int calls; public long ticks; }
+
+        // Kept alive here: Lua holds only its function pointer.
+        static readonly LuaHook hook = Hook;
+        static readonly Dictionary<string, Entry> entries = new Dictionary<string, Entry>();
+        // The functions entered and not yet returned, per Lua thread (a coroutine keeps its own).
+        static readonly Dictionary<IntPtr, Stack<KeyValuePair<string, long>>> open = new Dictionary<IntPtr, Stack<KeyValuePair<string, long>>>();
+        static bool running;
+
+        public static void Start(IntPtr L)
+        {
+            entries.Clear();
+            open.Clear();
+            running = true;
+            LuaDLL.lua_sethook(L, hook, LUA_MASKCALL | LUA_MASKRET, 0);
+        }
+
+        public static void Stop(IntPtr L)
+        {
+            LuaDLL.lua_sethook(L, null, 0, 0);
+            running = false;
+            List<KeyValuePair<string, Entry>> list = new List<KeyValuePair<string, Entry>>(entries);
+            list.Sort((a, b) => b.Value.ticks.CompareTo(a.Value.ticks));
+            foreach (KeyValuePair<string, Entry> e in list)
+                UnityEngine.Debug.Log(e.Key + " " + e.Value.calls + " " + (e.Value.ticks * 1000.0 / Stopwatch.Frequency).ToString("F3"));
+            entries.Clear();
+            open.Clear();
+        }
+
+        // Runs inside the Lua VM as a C callback, so no exception may leave it. Coroutines made while
+        // hooked keep the hook after Stop; it then does nothing.
+        static void Hook(IntPtr L, IntPtr ar)
+        {
+            try
+            {
+                if (!running) return;
+                Stack<KeyValuePair<string, long>> stack;
+                if (!open.TryGetValue(L, out stack)) open[L] = stack = new Stack<KeyValuePair<string, long>>();
+                int ev = Marshal.ReadInt32(ar);
+                if (ev == LUA_HOOKTAILRET)
+                {
+                    // The end of a function that made a tail call.
+                    if (stack.Count > 0) Count(stack.Pop());
+                    return;
+                }
+                LuaDLL.lua_getinfo(L, "S", ar);
+                lua_Debug d = Marshal.PtrToStructure<lua_Debug>(ar);
+                string key = d.short_src + ":" + d.linedefined;
+                if (ev == LUA_HOOKCALL)
+                {
+                    stack.Push(new KeyValuePair<string, long>(key, Stopwatch.GetTimestamp()));
+                    return;
+                }
+                // A return. An error leaves functions with no return hook: their frames above this
+                // one's are dropped. A function entered before Start is not on the stack.
+                foreach (KeyValuePair<string, long> f in stack)
+                {
+                    if (f.Key != key) continue;
+                    while (stack.Peek().Key != key) stack.Pop();
+                    Count(stack.Pop());
+                    return;
+                }
+            }
+            catch (Exception) { }
+        }
+
+        static void Count(KeyValuePair<string, long> f)
+        {
+            Entry e;
+            if (!entries.TryGetValue(f.Key, out e)) entries[f.Key] = e = new Entry();
+            e.calls++;
+            e.ticks += Stopwatch.GetTimestamp() - f.Value;
+        }
     }
 }
