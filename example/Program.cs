@@ -17,6 +17,8 @@ static class Program
             return 2;
         }
         int frames = args.Length > 1 ? int.Parse(args[1]) : 1;
+        // The assets folder (the build settings are there) ships next to the program.
+        Application.streamingAssetsPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets");
 
         new GameObject("GameInst").AddComponent<ECGameInst>();
 
@@ -29,6 +31,13 @@ static class Program
         UICamera.currentCamera = uiCamera.AddComponent<Camera>();
         uiCamera.AddComponent<UICamera>();
         mainCamera.AddComponent<MainCamera>();
+        // A cooldown icon and a countdown label on the UI, handed to Lua as cdIcon and cdTime.
+        GameObject cdIcon = new GameObject("CoolDownIcon");
+        cdIcon.transform.SetParent(uiCamera.transform);
+        cdIcon.AddComponent<UISprite>();
+        GameObject cdTime = new GameObject("CountDownTime");
+        cdTime.transform.SetParent(uiCamera.transform);
+        cdTime.AddComponent<UILabel>();
 
         // The main camera renders with a second camera; the UI camera is orthographic with one world
         // unit per screen pixel; the drawing pad (512x512 pixels on a 512x512 widget) sits in its
@@ -44,8 +53,6 @@ static class Program
         padTexture.width = padTexture.height = 512;
         PixelPainter painter = pad.AddComponent<PixelPainter>();
         new GameObject("QuitTips").AddComponent<ShowQuitTips>();
-        // The assets folder is Assets next to the entry file.
-        Application.streamingAssetsPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(args[0])), "Assets");
         // The ground the host walks on: a box with its top at 0 over x and z in -20..20, and a step
         // with its top at 1 over x 4..8, z -2..2.
         GameObject ground = new GameObject("Ground");
@@ -71,6 +78,10 @@ static class Program
             GameLuaInterface.GetSupportPlaneHeight, GameLuaInterface.AddRegion, GameLuaInterface.GetSpecialRegion,
         };
         LuaL_Reg.LuaL_SetFuncs(wLua.L.L, "GameUtil", Array.ConvertAll(gameUtil, f => new LuaL_Reg(f.Method.Name, f)));
+        LuaStatic.addGameObject2Lua(wLua.L.L, cdIcon, "GameObject");
+        LuaDLL.lua_setglobal(wLua.L.L, "cdIcon");
+        LuaStatic.addGameObject2Lua(wLua.L.L, cdTime, "GameObject");
+        LuaDLL.lua_setglobal(wLua.L.L, "cdTime");
         wLua.L.DoFile(args[0]);
 
         for (int i = 0; i < frames; i++)

@@ -66,6 +66,8 @@ end";
         WebJobs.Tick();
         ResCache.Tick();
         TimerMan.Tick(Time.deltaTime);
+        DebugStat.Tick();
+        ShakeDetector.Tick();
     }
 
     void LateUpdate()
