@@ -69,15 +69,6 @@ static class Program
         LuaDLL.lua_setglobal(wLua.L.L, "painter");
         LuaStatic.addGameObject2Lua(wLua.L.L, GameObject.Find("HostPlayer"), "GameObject");
         LuaDLL.lua_setglobal(wLua.L.L, "host");
-        // Until GameUtil joins the start, the host registers the GameUtil functions the examples use.
-        LuaCSFunction[] gameUtil = {
-            GameLuaInterface.AddECObjectComponent, GameLuaInterface.AddMoveBehavior, GameLuaInterface.AddHPMoveBehavior,
-            GameLuaInterface.AddJumpBehavior, GameLuaInterface.AddChargeBehavior, GameLuaInterface.FindChargeBehavior,
-            GameLuaInterface.ChangeChargeTargetPos, GameLuaInterface.RemoveChargeBehavior, GameLuaInterface.RawGetPosition,
-            GameLuaInterface.AddTimer, GameLuaInterface.AddGlobalTimer, GameLuaInterface.GetTotalTimerCount, GameLuaInterface.PauseTrigger,
-            GameLuaInterface.GetSupportPlaneHeight, GameLuaInterface.AddRegion, GameLuaInterface.GetSpecialRegion,
-        };
-        LuaL_Reg.LuaL_SetFuncs(wLua.L.L, "GameUtil", Array.ConvertAll(gameUtil, f => new LuaL_Reg(f.Method.Name, f)));
         LuaStatic.addGameObject2Lua(wLua.L.L, cdIcon, "GameObject");
         LuaDLL.lua_setglobal(wLua.L.L, "cdIcon");
         LuaStatic.addGameObject2Lua(wLua.L.L, cdTime, "GameObject");

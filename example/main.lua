@@ -36,3 +36,9 @@ print("base64:", b64, Encoding.UTF8:GetString(Convert.FromBase64String(b64)))
 local ok, err = pcall(function() return FileInfo.Delete(nil) end)
 print("nil call:", ok, err)
 print("still running")
+
+-- The GameUtil table that the start registered.
+print("GameUtil.md5('abc'):", GameUtil.md5("abc"))
+print("GameUtil.Distance:", GameUtil.Distance({x = 0, y = 0, z = 0}, {x = 3, y = 4, z = 0}))
+print("GameUtil.GetTimeStampDateTime(0):", GameUtil.GetTimeStampDateTime(0))
+print("GameUtil.GetCurCodeVersion():", GameUtil.GetCurCodeVersion())

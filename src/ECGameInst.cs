@@ -146,5 +146,7 @@ end";
         LuaDynamicObj.SetMtLink(L);
         LuaLinearMotor.SetMtLink(L);
         LuaMainCamera.SetMtLink(L);
+
+        GameLuaInterface.Register(L);
     }
 }

@@ -207,14 +207,6 @@ public partial class GameLuaInterface
 		return 0;
 	}
 
-	// Declared in GameLuaInterface.2.cs, which joins the build only with the GameUtil table: this
-	// copy stands in until then and goes when that file joins.
-	struct TypeNameCount
-	{
-		public string name;
-		public int count;
-	}
-
 	// Logs "name count" for each type of object handed to Lua, most numerous first.
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int PrintObjMapTypesInfo(IntPtr L)

@@ -9,33 +9,6 @@ public class GameUtilBehaviourTests : LuaTest
 
     public GameUtilBehaviourTests()
     {
-        LuaL_Reg.LuaL_SetFuncs(L, "GameUtil", new[] {
-            new LuaL_Reg("AddECObjectComponent", GameLuaInterface.AddECObjectComponent),
-            new LuaL_Reg("AddMoveBehavior", GameLuaInterface.AddMoveBehavior),
-            new LuaL_Reg("AddHPMoveBehavior", GameLuaInterface.AddHPMoveBehavior),
-            new LuaL_Reg("ChangeHPMoveBehParam", GameLuaInterface.ChangeHPMoveBehParam),
-            new LuaL_Reg("AddTurnBehavior", GameLuaInterface.AddTurnBehavior),
-            new LuaL_Reg("AddJumpBehavior", GameLuaInterface.AddJumpBehavior),
-            new LuaL_Reg("ChangeJumpTargetPos", GameLuaInterface.ChangeJumpTargetPos),
-            new LuaL_Reg("AddChargeBehavior", GameLuaInterface.AddChargeBehavior),
-            new LuaL_Reg("FindChargeBehavior", GameLuaInterface.FindChargeBehavior),
-            new LuaL_Reg("RemoveChargeBehavior", GameLuaInterface.RemoveChargeBehavior),
-            new LuaL_Reg("ChangeChargeTargetPos", GameLuaInterface.ChangeChargeTargetPos),
-            new LuaL_Reg("AddHPJoystickMoveBehavior", GameLuaInterface.AddHPJoystickMoveBehavior),
-            new LuaL_Reg("AddHPArcMoveBehavior", GameLuaInterface.AddHPArcMoveBehavior),
-            new LuaL_Reg("ChangeHPArcMoveSpeed", GameLuaInterface.ChangeHPArcMoveSpeed),
-            new LuaL_Reg("AddHPAutoMoveBehavior", GameLuaInterface.AddHPAutoMoveBehavior),
-            new LuaL_Reg("RemoveBehavior", GameLuaInterface.RemoveBehavior),
-            new LuaL_Reg("NotifyObjectPos", GameLuaInterface.NotifyObjectPos),
-            new LuaL_Reg("ChangeTransObject", GameLuaInterface.ChangeTransObject),
-            new LuaL_Reg("AddSkyBoxBehavior", GameLuaInterface.AddSkyBoxBehavior),
-            new LuaL_Reg("AddDieFlyEffect", GameLuaInterface.AddDieFlyEffect),
-            new LuaL_Reg("RawGetPosition", GameLuaInterface.RawGetPosition),
-            new LuaL_Reg("RawGetForward", GameLuaInterface.RawGetForward),
-            new LuaL_Reg("EnableHudText", GameLuaInterface.EnableHudText),
-            new LuaL_Reg("SetHudText", GameLuaInterface.SetHudText),
-            new LuaL_Reg("RestHostComponentInfo", GameLuaInterface.RestHostComponentInfo),
-        });
         host = new GameObject("HostPlayer");
         Hand(host, "host");
         Lua(@"GameUtil.AddECObjectComponent(host) calls = 0 function cb() calls = calls + 1 end

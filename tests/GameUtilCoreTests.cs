@@ -9,28 +9,6 @@ public class GameUtilCoreTests : LuaTest
 {
     public GameUtilCoreTests()
     {
-        LuaL_Reg.LuaL_SetFuncs(L, "GameUtil", new[] {
-            new LuaL_Reg("SystemLocalTime", GameLuaInterface.SystemLocalTime),
-            new LuaL_Reg("AddSleepTimeoutController", GameLuaInterface.AddSleepTimeoutController),
-            new LuaL_Reg("SetSleepTimeoutController", GameLuaInterface.SetSleepTimeoutController),
-            new LuaL_Reg("RemoveSleepTimeoutController", GameLuaInterface.RemoveSleepTimeoutController),
-            new LuaL_Reg("GetProtoStream", GameLuaInterface.GetProtoStream),
-            new LuaL_Reg("OnPrtc_GameDataSend", GameLuaInterface.OnPrtc_GameDataSend),
-            new LuaL_Reg("GetServerGMTTime", GameLuaInterface.GetServerGMTTime),
-            new LuaL_Reg("GetServerTimeError", GameLuaInterface.GetServerTimeError),
-            new LuaL_Reg("GetServerTimeThisWeek", GameLuaInterface.GetServerTimeThisWeek),
-            new LuaL_Reg("GetTimeStampDateTime", GameLuaInterface.GetTimeStampDateTime),
-            new LuaL_Reg("GetMillisecondsFromEpoch", GameLuaInterface.GetMillisecondsFromEpoch),
-            new LuaL_Reg("GetTickCount", GameLuaInterface.GetTickCount),
-            new LuaL_Reg("SetMoveStampSn", GameLuaInterface.SetMoveStampSn),
-            new LuaL_Reg("RestHostComponentInfo", GameLuaInterface.RestHostComponentInfo),
-            new LuaL_Reg("PreloadHUDFont", GameLuaInterface.PreloadHUDFont),
-            new LuaL_Reg("SetHudText", GameLuaInterface.SetHudText),
-            new LuaL_Reg("GetServerSendTime", GameLuaInterface.GetServerSendTime),
-            new LuaL_Reg("GetServerDeltaTime", GameLuaInterface.GetServerDeltaTime),
-            new LuaL_Reg("SetTimeZoneBias", GameLuaInterface.SetTimeZoneBias),
-            new LuaL_Reg("ProtocolStatistic", GameLuaInterface.ProtocolStatistic),
-        });
         // Each handler records its name and arguments; tables (the reused cache tables) are
         // written out sorted by key and emptied.
         Lua(@"local function ser(v)

@@ -16,7 +16,6 @@ public class GameUtilResTests : LuaTest
 
     public GameUtilResTests()
     {
-        LuaL_Reg.LuaL_SetFuncs(L, "GameUtil", ResFuncs);
         ResCache.Assets.Clear(); ResCache.Pool.Clear(); ResCache.Queue.Clear();
         ResCache.MaxCount = int.MaxValue; ResCache.MaxTime = float.MaxValue; ResCache.TimeLimitMs = double.MaxValue;
         ResCache.SyncIO = ResCache.CreateImmediate = ResCache.LowPriority = false;
@@ -37,29 +36,6 @@ public class GameUtilResTests : LuaTest
         Application.streamingAssetsPath = null;
         DebugStat.ResOn = DebugStat.IoOn = false;
     }
-
-    internal static readonly LuaL_Reg[] ResFuncs = {
-        new LuaL_Reg("SetDefaultSyncIO", GameLuaInterface.SetDefaultSyncIO), new LuaL_Reg("SetDefaultCreateImmidiate", GameLuaInterface.SetDefaultCreateImmidiate),
-        new LuaL_Reg("SetLoadTimeLimit", GameLuaInterface.SetLoadTimeLimit), new LuaL_Reg("SetCreateImmidiateThreshold", GameLuaInterface.SetCreateImmidiateThreshold),
-        new LuaL_Reg("SetResDelay", GameLuaInterface.SetResDelay), new LuaL_Reg("GetResDelay", GameLuaInterface.GetResDelay),
-        new LuaL_Reg("AsyncLoad", GameLuaInterface.LuaAsyncLoadResource), new LuaL_Reg("SyncLoad", GameLuaInterface.LuaSyncLoadResource),
-        new LuaL_Reg("PrintResourceCache", GameLuaInterface.PrintResourceCache), new LuaL_Reg("ClearResourceCache", GameLuaInterface.ClearResourceCache),
-        new LuaL_Reg("SetFileLoaderLowPriority", GameLuaInterface.SetFileLoaderLowPriority), new LuaL_Reg("FindResCache", GameLuaInterface.FindResCache),
-        new LuaL_Reg("AddResCache", GameLuaInterface.AddResCache), new LuaL_Reg("UpdateResCache", GameLuaInterface.UpdateResCache),
-        new LuaL_Reg("RemoveAllResCache", GameLuaInterface.RemoveAllResCache), new LuaL_Reg("GetResCacheCount", GameLuaInterface.GetResCacheCount),
-        new LuaL_Reg("SetMaxResCacheCount", GameLuaInterface.SetMaxResCacheCount), new LuaL_Reg("SetMaxResCacheTime", GameLuaInterface.SetMaxResCacheTime),
-        new LuaL_Reg("ReleaseAll", GameLuaInterface.ReleaseAll), new LuaL_Reg("UnloadUnusedAssets", GameLuaInterface.UnloadUnusedAssets),
-        new LuaL_Reg("LoadTexture", GameLuaInterface.LoadTexture), new LuaL_Reg("getTextureAssetCacheCount", GameLuaInterface.getTextureAssetCacheCount),
-        new LuaL_Reg("RequestFx", GameLuaInterface.RequestFx), new LuaL_Reg("RequestSound", GameLuaInterface.RequestSound),
-        new LuaL_Reg("GetSoundMute", GameLuaInterface.GetSoundMute), new LuaL_Reg("SetSoundMute", GameLuaInterface.SetSoundMute),
-        new LuaL_Reg("SetSoundMaxCount", GameLuaInterface.SetSoundMaxCount), new LuaL_Reg("CheckSkillGfx", GameLuaInterface.CheckSkillGfx),
-        new LuaL_Reg("SetLightmaps", GameLuaInterface.SetLightmaps), new LuaL_Reg("SetLightprobes", GameLuaInterface.SetLightprobes),
-        new LuaL_Reg("StaticBatching", GameLuaInterface.StaticBatching), new LuaL_Reg("GenAlphaTexFromJPG", GameLuaInterface.GenAlphaTexFromJPG),
-        new LuaL_Reg("SetSkinRenderBones", GameLuaInterface.SetSkinRenderBones), new LuaL_Reg("CreateFencingMesh", GameLuaInterface.CreateFencingMesh),
-        new LuaL_Reg("ScreenShot", GameLuaInterface.ScreenShot), new LuaL_Reg("LuaCutImage", GameLuaInterface.LuaCutImage),
-        new LuaL_Reg("SaveTex2D", GameLuaInterface.SaveTex2D), new LuaL_Reg("gifConvertPng", GameLuaInterface.gifConvertPng),
-        new LuaL_Reg("GetAssetsPath", GameLuaInterface.GetAssetsPath), new LuaL_Reg("Equals", GameLuaInterface.Equals),
-    };
 
     static Color32 Px(int x, int y) { return new Color32((byte)(x * 60), (byte)(y * 200), 50, 255); }
 

@@ -17,12 +17,6 @@ public class GameUtilStatTests : LuaTest
 {
     public GameUtilStatTests()
     {
-        // Every GameUtil function written so far, under its own name, as the GameUtil table will hold them.
-        List<LuaL_Reg> regs = new List<LuaL_Reg>();
-        foreach (MethodInfo m in typeof(GameLuaInterface).GetMethods(BindingFlags.Public | BindingFlags.Static))
-            if (m.ReturnType == typeof(int) && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(IntPtr))
-                regs.Add(new LuaL_Reg(m.Name, (LuaCSFunction)m.CreateDelegate(typeof(LuaCSFunction))));
-        LuaL_Reg.LuaL_SetFuncs(L, "GameUtil", regs.ToArray());
         ResetStatics();
     }
 

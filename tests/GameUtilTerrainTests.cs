@@ -7,20 +7,6 @@ public class GameUtilTerrainTests : LuaTest
 {
     public GameUtilTerrainTests()
     {
-        LuaL_Reg.LuaL_SetFuncs(L, "GameUtil", new[] {
-            new LuaL_Reg("SetSupportPlaneRaycastMask", GameLuaInterface.SetSupportPlaneRaycastMask),
-            new LuaL_Reg("GetSupportPlaneRaycastMask", GameLuaInterface.GetSupportPlaneRaycastMask),
-            new LuaL_Reg("GetSupportPlaneHeight", GameLuaInterface.GetSupportPlaneHeight),
-            new LuaL_Reg("GetPreciseSupportHeiByPos", GameLuaInterface.GetPreciseSupportHeiByPos),
-            new LuaL_Reg("GetDestPosHeightFromCurPos", GameLuaInterface.GetDestPosHeightFromCurPos),
-            new LuaL_Reg("GetDestJumpPos", GameLuaInterface.GetDestJumpPos),
-            new LuaL_Reg("CheckLinePointAvailable", GameLuaInterface.CheckLinePointAvailable),
-            new LuaL_Reg("CheckArcPointAvailable", GameLuaInterface.CheckArcPointAvailable),
-            new LuaL_Reg("AddRegion", GameLuaInterface.AddRegion),
-            new LuaL_Reg("ClearRegions", GameLuaInterface.ClearRegions),
-            new LuaL_Reg("GetSpecialRegion", GameLuaInterface.GetSpecialRegion),
-            new LuaL_Reg("SetTerrainPixelError", GameLuaInterface.SetTerrainPixelError),
-        });
         // A floor with its top at 1 over -10..10; a wall at x 5..6 up to 10.
         floor = Box(new Vector3(0, 0.5f, 0), new Vector3(20, 1, 20));
         Box(new Vector3(5.5f, 5, 0), new Vector3(1, 10, 20));

@@ -7,21 +7,6 @@ public class GameUtilTimerTests : LuaTest
 {
     public GameUtilTimerTests()
     {
-        LuaL_Reg.LuaL_SetFuncs(L, "GameUtil", new[] {
-            new LuaL_Reg("AddTimer", GameLuaInterface.AddTimer),
-            new LuaL_Reg("DelayTimer", GameLuaInterface.DelayTimer),
-            new LuaL_Reg("RemoveTimer", GameLuaInterface.RemoveTimer),
-            new LuaL_Reg("ResetTimer", GameLuaInterface.ResetTimer),
-            new LuaL_Reg("PrintTimer", GameLuaInterface.PrintTimer),
-            new LuaL_Reg("AddGlobalTimer", GameLuaInterface.AddGlobalTimer),
-            new LuaL_Reg("AddGlobalLateTimer", GameLuaInterface.AddGlobalLateTimer),
-            new LuaL_Reg("RemoveGlobalTimer", GameLuaInterface.RemoveGlobalTimer),
-            new LuaL_Reg("ResetGlobalTimer", GameLuaInterface.ResetGlobalTimer),
-            new LuaL_Reg("SetGlobalTimer", GameLuaInterface.SetGlobalTimer),
-            new LuaL_Reg("GetAllTimerDebugInfo", GameLuaInterface.GetAllTimerDebugInfo),
-            new LuaL_Reg("GetTotalTimerCount", GameLuaInterface.GetTotalTimerCount),
-            new LuaL_Reg("PauseTrigger", GameLuaInterface.PauseTrigger),
-        });
         Lua("fired = '' function cb(id) fired = fired .. id .. ' ' end");
     }
 

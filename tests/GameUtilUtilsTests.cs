@@ -13,25 +13,6 @@ public class GameUtilUtilsTests : LuaTest
 {
     public GameUtilUtilsTests()
     {
-        LuaL_Reg.LuaL_SetFuncs(L, "GameUtil", new[] {
-            new LuaL_Reg("Equals", GameLuaInterface.Equals), new LuaL_Reg("Distance", GameLuaInterface.Distance),
-            new LuaL_Reg("DistanceH", GameLuaInterface.DistanceH), new LuaL_Reg("Lerp", GameLuaInterface.Lerp),
-            new LuaL_Reg("Utf8ToUnicode", GameLuaInterface.Utf8ToUnicode), new LuaL_Reg("UnicodeToUtf8", GameLuaInterface.UnicodeToUtf8),
-            new LuaL_Reg("NewGUID", GameLuaInterface.NewGUID), new LuaL_Reg("GenRandomSeed", GameLuaInterface.GenRandomSeed),
-            new LuaL_Reg("md5", GameLuaInterface.md5), new LuaL_Reg("Base64Encode", GameLuaInterface.Base64Encode),
-            new LuaL_Reg("Base64Decode", GameLuaInterface.Base64Decode), new LuaL_Reg("OctetsBase64Encode", GameLuaInterface.OctetsBase64Encode),
-            new LuaL_Reg("OctetsBase64Decode", GameLuaInterface.OctetsBase64Decode), new LuaL_Reg("GetAssetsPath", GameLuaInterface.GetAssetsPath),
-            new LuaL_Reg("CreateDirectoryForFile", GameLuaInterface.CreateDirectoryForFile), new LuaL_Reg("IsFileExist", GameLuaInterface.IsFileExist),
-            new LuaL_Reg("ReadFileAllContent", GameLuaInterface.ReadFileAllContent), new LuaL_Reg("DeleteFile", GameLuaInterface.DeleteFile),
-            new LuaL_Reg("GetFileLastAccessTime", GameLuaInterface.GetFileLastAccessTime), new LuaL_Reg("SetFileLastAccessTime", GameLuaInterface.SetFileLastAccessTime),
-            new LuaL_Reg("HasDebugPath", GameLuaInterface.HasDebugPath), new LuaL_Reg("GetDiskFreeSpace", GameLuaInterface.GetDiskFreeSpace),
-            new LuaL_Reg("downLoadUrl", GameLuaInterface.downLoadUrl), new LuaL_Reg("upLoadFile", GameLuaInterface.upLoadFile),
-            new LuaL_Reg("RecordProtocolBegin", GameLuaInterface.RecordProtocolBegin), new LuaL_Reg("RecordProtocol", GameLuaInterface.RecordProtocol),
-            new LuaL_Reg("RecordProtocolFlush", GameLuaInterface.RecordProtocolFlush), new LuaL_Reg("RecordProtocolEnd", GameLuaInterface.RecordProtocolEnd),
-            new LuaL_Reg("ReplayProtocolBegin", GameLuaInterface.ReplayProtocolBegin), new LuaL_Reg("OnReplayProtocolStart", GameLuaInterface.OnReplayProtocolStart),
-            new LuaL_Reg("ReadProtocol", GameLuaInterface.ReadProtocol), new LuaL_Reg("ReplayProtocolEnd", GameLuaInterface.ReplayProtocolEnd),
-            new LuaL_Reg("ReportProtocolRecord", GameLuaInterface.ReportProtocolRecord),
-        });
     }
 
     // A server on a free 127.0.0.1 port: GET answers Body, POST keeps the request's body in Posted
