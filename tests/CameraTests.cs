@@ -47,12 +47,6 @@ public class CameraTests : LuaTest
         return Quaternion.Euler(-pitch, yaw, 0) * Vector3.forward;
     }
 
-    void SetGlobal(string name, object o, string type)
-    {
-        LuaStatic.addGameObject2Lua(L, o, type);
-        LuaDLL.lua_setglobal(L, name);
-    }
-
     [Fact]
     public void CameraFollowsTheHostFromBehindAndAbove()
     {

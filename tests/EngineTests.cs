@@ -8,12 +8,6 @@ using Xunit;
 /// <summary>The back key, the native quit dialog and the engine and game components bound to Lua.</summary>
 public class EngineTests : LuaTest
 {
-    void Global(string name, object o, string type)
-    {
-        LuaStatic.addGameObject2Lua(L, o, type);
-        LuaDLL.lua_setglobal(L, name);
-    }
-
     [Fact]
     public void BackKeyCallsOnReturnFunctionWithPressThenRelease()
     {
@@ -54,8 +48,8 @@ public class EngineTests : LuaTest
     public void LightGetsAndSetsThroughLua()
     {
         Light light = new GameObject("Light").AddComponent<Light>();
-        Global("l", light, "Light");
-        Global("c", new Color(0.5f, 0.25f, 1f), "Color");
+        SetGlobal("l", light, "Light");
+        SetGlobal("c", new Color(0.5f, 0.25f, 1f), "Color");
         Assert.Equal("2,2.5,2,0.5,false", Lua(@"l.type = LightType.Point l.intensity = 2.5 l.shadows = LightShadows.Soft
             l.shadowStrength = 0.5 l.color = c
             return l.type, l.intensity, l.shadows, l.shadowStrength, l.isnil"));
@@ -67,8 +61,8 @@ public class EngineTests : LuaTest
     public void LineRendererGetsAndSetsThroughLua()
     {
         LineRenderer line = new GameObject("Line").AddComponent<LineRenderer>();
-        Global("r", line, "LineRenderer");
-        Global("c", Color.red, "Color");
+        SetGlobal("r", line, "LineRenderer");
+        SetGlobal("c", Color.red, "Color");
         Assert.Equal("false", Lua(@"r.useWorldSpace = false r:SetWidth(1, 2) r:SetColors(c, nil)
             r:SetVertexCount(2) r:SetPosition(1, {x = 1, y = 2, z = 3})
             return r.useWorldSpace"));
@@ -82,7 +76,7 @@ public class EngineTests : LuaTest
     public void ParticleSystemGetsAndSetsThroughLua()
     {
         ParticleSystem ps = new GameObject("Fx").AddComponent<ParticleSystem>();
-        Global("p", ps, "ParticleSystem");
+        SetGlobal("p", ps, "ParticleSystem");
         Assert.Equal("false,2,true,3,false,true,0,false", Lua(@"p.loop = false p.maxParticles = 2 p:Play() p:Emit(3)
             local playing, count = p.isPlaying, p.particleCount
             p:Pause() local paused = p.isPlaying
@@ -98,9 +92,9 @@ public class EngineTests : LuaTest
         MainPostCamera mpc = main.AddComponent<MainPostCamera>();
         mpc.postCam = new GameObject("Post Camera").AddComponent<Camera>();
         Camera other = new GameObject("Other").AddComponent<Camera>();
-        Global("m", mpc, "MainPostCamera");
-        Global("other", other, "Camera");
-        Global("s", Shader.Find("Post"), "Shader");
+        SetGlobal("m", mpc, "MainPostCamera");
+        SetGlobal("other", other, "Camera");
+        SetGlobal("s", Shader.Find("Post"), "Shader");
         Assert.Equal("5,6,true", Lua("m.CullMask = 5 m.PostCullMask = 6 m.postShader = s return m.CullMask, m.PostCullMask, m.postCam ~= nil"));
         Assert.Equal(5, cam.cullingMask);
         Assert.Equal(6, mpc.postCam.cullingMask);
@@ -115,8 +109,8 @@ public class EngineTests : LuaTest
     {
         DynamicObj d = new GameObject("Dyn").AddComponent<DynamicObj>();
         LinearMotor m = new GameObject("Motor").AddComponent<LinearMotor>();
-        Global("d", d, "DynamicObj");
-        Global("m", m, "LinearMotor");
+        SetGlobal("d", d, "DynamicObj");
+        SetGlobal("m", m, "LinearMotor");
         // Their bases (MonoBehaviour, Motor) are bound by no file, so nothing is inherited.
         Assert.Equal("false,false,true,true", Lua("return d.isnil, m.isnil, getmetatable(mtDynamicObj) == nil, getmetatable(mtLinearMotor) == nil"));
         UnityEngine.Object.Destroy(d.gameObject);

@@ -8,12 +8,6 @@ using Xunit;
 /// <summary>The effects pool, the property binding, the input field and the skill data, through Lua.</summary>
 public class GameBindingTests : LuaTest
 {
-    void Push(string name, object o, string type)
-    {
-        LuaStatic.addGameObject2Lua(L, o, type);
-        LuaDLL.lua_setglobal(L, name);
-    }
-
     [Fact]
     public void FxRequestPlayGiveBackAndLodIndex()
     {
@@ -94,9 +88,9 @@ public class GameBindingTests : LuaTest
         PropertyBinding binding = go.AddComponent<PropertyBinding>();
         binding.source = new PropertyReference(src, "value");
         binding.target = new PropertyReference(dst, "value");
-        Push("src", src, "ECUIInput");
-        Push("dst", dst, "ECUIInput");
-        Push("binding", binding, "PropertyBinding");
+        SetGlobal("src", src, "ECUIInput");
+        SetGlobal("dst", dst, "ECUIInput");
+        SetGlobal("binding", binding, "PropertyBinding");
         Assert.Equal("a,b,c,d,2", Lua(@"src.value = 'a' binding.direction = 0 binding:UpdateTarget() local s2t = dst.value
             dst.value = 'b' binding.direction = 1 binding:UpdateTarget() local t2s = src.value
             binding.direction = 2 src.value = 'c' binding:UpdateTarget() local bi1 = dst.value
@@ -116,7 +110,7 @@ public class GameBindingTests : LuaTest
     public void UIInputValueFromLua()
     {
         ECUIInput input = new GameObject("input").AddComponent<ECUIInput>();
-        Push("input", input, "ECUIInput");
+        SetGlobal("input", input, "ECUIInput");
         Assert.Equal("hello", Lua("input.value = 'hello' return input.value"));
         Assert.Equal("hello", input.value);
     }
@@ -126,7 +120,7 @@ public class GameBindingTests : LuaTest
     {
         ECPerform p1 = new ECPerform(), p2 = new ECPerform();
         ECSubObjSkill skill = new ECSubObjSkill { ID = 4, PerformList = new List<ECPerform> { p1, p2 } };
-        Push("skill", skill, "ECSubObjSkill");
+        SetGlobal("skill", skill, "ECSubObjSkill");
         Assert.Equal("2,4", Lua(@"local l = skill.PerformList
             skill.PerformList = {l[2], l[1], l[2]}
             local n = #l skill.ID = skill.ID + 1
@@ -139,7 +133,7 @@ public class GameBindingTests : LuaTest
     public void SkillMoveJumpInfoFromLua()
     {
         ECSkillMoveJumpInfo info = new ECSkillMoveJumpInfo();
-        Push("info", info, "ECSkillMoveJumpInfo");
+        SetGlobal("info", info, "ECSkillMoveJumpInfo");
         Assert.Equal("2,3,0.5,1.5,0.25,2", Lua(@"info.Type, info.PerformIdx, info.BeginTime, info.EndTime = 2, 3, 0.5, 1.5
             info.UpTimeRatio, info.UpDisplace = 0.25, 2
             return info.Type, info.PerformIdx, info.BeginTime, info.EndTime, info.UpTimeRatio, info.UpDisplace"));

@@ -10,7 +10,7 @@ public class GameUtilBehaviourTests : LuaTest
     public GameUtilBehaviourTests()
     {
         host = new GameObject("HostPlayer");
-        Hand(host, "host");
+        SetGlobal("host", host);
         Lua(@"GameUtil.AddECObjectComponent(host) calls = 0 function cb() calls = calls + 1 end
             function P(...) local t = {...} for i = 1, 3 do t[i] = string.format('%.2f', t[i]):gsub('^-0.00', '0.00') end return table.concat(t, ' ') end");
     }
@@ -19,12 +19,6 @@ public class GameUtilBehaviourTests : LuaTest
     {
         ECObjectComponent.HudTextEnabled = true;
         base.Dispose();
-    }
-
-    void Hand(GameObject go, string name)
-    {
-        LuaStatic.addGameObject2Lua(L, go, "GameObject");
-        LuaDLL.lua_setglobal(L, name);
     }
 
     // A box collider whose top is at top, over x and z in -half..half around (x, z).
@@ -45,7 +39,7 @@ public class GameUtilBehaviourTests : LuaTest
     [Fact]
     public void AddECObjectComponentAddsItOnceAndBehavioursNeedIt()
     {
-        Hand(new GameObject("bare"), "bare");
+        SetGlobal("bare", new GameObject("bare"));
         Assert.Equal("true", Lua("return GameUtil.AddECObjectComponent(host) ~= nil"));
         Assert.Single(host.GetComponents<ECObjectComponent>());
         Assert.Equal("AddMoveBehavior: param 1 has no ECObjectComponent", LuaError("GameUtil.AddMoveBehavior(bare, {}, 1)"));
@@ -159,7 +153,7 @@ public class GameUtilBehaviourTests : LuaTest
     public void TransObjectIsWhatBehavioursAndServerPositionsMove()
     {
         GameObject mount = new GameObject("mount");
-        Hand(mount, "mount");
+        SetGlobal("mount", mount);
         Lua("GameUtil.ChangeTransObject(host, mount) GameUtil.NotifyObjectPos(host, {x = 5, y = 0, z = 0})");
         Assert.Equal(new Vector3(5, 0, 0), mount.transform.position);
         Lua("GameUtil.AddMoveBehavior(host, {x = 5, y = 0, z = 4}, 16)");

@@ -44,8 +44,7 @@ public class GameUtilCoreTests : LuaTest
         len.CopyTo(data, 0);
         payload.CopyTo(data, len.Length);
         GNET.CommonData cd = new GNET.CommonData(new GNET.Common.OctetsStream(data));
-        LuaStatic.addGameObject2Lua(L, cd, "CommonData");
-        LuaDLL.lua_setglobal(L, "cd");
+        SetGlobal("cd", cd, "CommonData");
         return cd;
     }
 
@@ -213,10 +212,8 @@ public class GameUtilCoreTests : LuaTest
         UIFont font = ((GameObject)Resources.Load("fonts/hud")).AddComponent<UIFont>();
         GameObject host = new GameObject("HostPlayer");
         host.AddComponent<ECObjectComponent>();
-        LuaStatic.addGameObject2Lua(L, host, "GameObject");
-        LuaDLL.lua_setglobal(L, "host");
-        LuaStatic.addGameObject2Lua(L, new GameObject("bare"), "GameObject");
-        LuaDLL.lua_setglobal(L, "bare");
+        SetGlobal("host", host);
+        SetGlobal("bare", new GameObject("bare"));
 
         Lua("GameUtil.PreloadHUDFont('fonts/hud', 'hud') GameUtil.SetHudText(host, '-120', 'hud', 1, 24, {x = 0, y = 2, z = 0}, 1, true)");
         UILabel label = host.GetComponentInChildren<UILabel>();

@@ -98,12 +98,6 @@ public class GameUtilResTests : LuaTest
         return o.ToArray();
     }
 
-    void Push(string name, object o, string type)
-    {
-        LuaStatic.addGameObject2Lua(L, o, type);
-        LuaDLL.lua_setglobal(L, name);
-    }
-
     object Global(string name)
     {
         LuaDLL.lua_getglobal(L, name);
@@ -139,7 +133,7 @@ public class GameUtilResTests : LuaTest
             return n, cleared, same, GameUtil.Equals(tex, GameUtil.SyncLoad('ui/logo.png'))"));
         // ReleaseAll empties the pool, the asset cache and the engine's cache.
         GameObject kept = new GameObject("kept");
-        Push("kept", kept, "GameObject");
+        SetGlobal("kept", kept, "GameObject");
         Assert.Equal("0,0,false", Lua(@"local tex = GameUtil.SyncLoad('ui/logo.png')
             GameUtil.AddResCache('kept', kept) GameUtil.ReleaseAll()
             return GameUtil.GetResCacheCount(), GameUtil.getTextureAssetCacheCount(), GameUtil.Equals(tex, GameUtil.SyncLoad('ui/logo.png'))"));
@@ -208,7 +202,7 @@ public class GameUtilResTests : LuaTest
     public void ObjectCacheKeepsFindsExpiresAndCaps()
     {
         GameObject[] gos = { new GameObject("a"), new GameObject("b"), new GameObject("c"), new GameObject("d") };
-        for (int i = 0; i < gos.Length; i++) Push("go" + (i + 1), gos[i], "GameObject");
+        for (int i = 0; i < gos.Length; i++) SetGlobal("go" + (i + 1), gos[i], "GameObject");
         Assert.Equal("2,true,nil,1", Lua(@"GameUtil.AddResCache('fx', go1) GameUtil.AddResCache('fx', go2)
             local n = GameUtil.GetResCacheCount()
             local found = GameUtil.FindResCache('fx')
@@ -306,7 +300,7 @@ public class GameUtilResTests : LuaTest
         child.AddComponent<MeshFilter>();
         other.AddComponent<MeshFilter>();
         MeshRenderer r = child.AddComponent<MeshRenderer>(), o = other.AddComponent<MeshRenderer>();
-        Push("root", root, "GameObject");
+        SetGlobal("root", root, "GameObject");
         Lua("GameUtil.StaticBatching(root)");
         Assert.True(r.isPartOfStaticBatch);
         Assert.False(o.isPartOfStaticBatch);
@@ -336,8 +330,8 @@ public class GameUtilResTests : LuaTest
         SkinnedMeshRenderer skin = mesh.AddComponent<SkinnedMeshRenderer>();
         hip.transform.SetParent(skeleton.transform);
         hand.transform.SetParent(hip.transform);
-        Push("part", part, "GameObject");
-        Push("skeleton", skeleton, "GameObject");
+        SetGlobal("part", part, "GameObject");
+        SetGlobal("skeleton", skeleton, "GameObject");
         Lua("GameUtil.SetSkinRenderBones(part, skeleton, {'hand', 'hip', 'tail'})");
         Assert.Equal(new[] { hand.transform, hip.transform, null }, skin.bones);
         Assert.Equal("SetSkinRenderBones: param 1 has no SkinnedMeshRenderer", LuaError("GameUtil.SetSkinRenderBones(skeleton, skeleton, {})"));

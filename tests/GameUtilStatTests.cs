@@ -44,13 +44,6 @@ public class GameUtilStatTests : LuaTest
         AppStore.Popups = 0;
     }
 
-    GameObject Give(string global, GameObject go)
-    {
-        LuaStatic.addGameObject2Lua(L, go, "GameObject");
-        LuaDLL.lua_setglobal(L, global);
-        return go;
-    }
-
     static void Frames(int n, float dt)
     {
         for (int i = 0; i < n; i++) PlayerLoop.RunFrame(dt);
@@ -204,7 +197,7 @@ public class GameUtilStatTests : LuaTest
     [Fact]
     public void ObjectMapCountsObjectsHandedToLua()
     {
-        Give("hero", new GameObject("Hero"));
+        SetGlobal("hero", new GameObject("Hero"));
         Assert.Equal("1,2,1", Lua(@"local n = GameUtil.GetObjMapCount()
             w1 = BinaryWriter.Create() local a = GameUtil.GetObjMapCount() - n
             w2 = BinaryWriter.Create() local b = GameUtil.GetObjMapCount() - n
@@ -233,7 +226,7 @@ public class GameUtilStatTests : LuaTest
     [Fact]
     public void CooldownsFallWithGameTimeAndFillTheirIcon()
     {
-        UISprite sprite = Give("icon", new GameObject("Icon")).AddComponent<UISprite>();
+        UISprite sprite = SetGlobal("icon", new GameObject("Icon")).AddComponent<UISprite>();
         Lua("GameUtil.AddCoolDownData(1, 4) GameUtil.AddCoolDownComponent(icon, 1) GameUtil.UpdateCoolDownData(2, 1, 5)");
         const string left = @"local r1, t1 = GameUtil.GetCoolDownData(1) local r2, t2 = GameUtil.GetCoolDownData(2)
             return string.format('%.2f %g %.2f %g', r1, t1, r2, t2)";
@@ -250,8 +243,8 @@ public class GameUtilStatTests : LuaTest
     [Fact]
     public void TimeStampCountDownShowsTheTimeLeft()
     {
-        UILabel soon = Give("soon", new GameObject("Soon")).AddComponent<UILabel>();
-        UILabel past = Give("past", new GameObject("Past")).AddComponent<UILabel>();
+        UILabel soon = SetGlobal("soon", new GameObject("Soon")).AddComponent<UILabel>();
+        UILabel past = SetGlobal("past", new GameObject("Past")).AddComponent<UILabel>();
         int now = ECGameInst.Instance.TimeMgr.GetServerGMTTime();
         Lua($"GameUtil.AddTimeStampCountDownComponent(soon, {now + 3723}) GameUtil.AddTimeStampCountDownComponent(past, {now - 5})");
         PlayerLoop.RunFrame(0.1f);
@@ -262,8 +255,8 @@ public class GameUtilStatTests : LuaTest
     [Fact]
     public void SetProgressSetsTheBar()
     {
-        UIProgressBar bar = Give("bar", new GameObject("Bar")).AddComponent<UIProgressBar>();
-        Give("plain", new GameObject("Plain"));
+        UIProgressBar bar = SetGlobal("bar", new GameObject("Bar")).AddComponent<UIProgressBar>();
+        SetGlobal("plain", new GameObject("Plain"));
         Lua("GameUtil.SetProgress(bar, 0.4)");
         Assert.Equal(0.4f, bar.value);
         Assert.Equal("SetProgress: param 1 has no UIProgressBar", LuaError("GameUtil.SetProgress(plain, 0.4)"));
@@ -294,7 +287,7 @@ public class GameUtilStatTests : LuaTest
     [Fact]
     public void NGUIDepthsAreFoundAndRaisedThroughTheTree()
     {
-        GameObject root = Give("ui", new GameObject("Root"));
+        GameObject root = SetGlobal("ui", new GameObject("Root"));
         UIPanel panel = root.AddComponent<UIPanel>();
         panel.depth = 2;
         GameObject a = new GameObject("A");
@@ -306,7 +299,7 @@ public class GameUtilStatTests : LuaTest
         UILabel label = b.AddComponent<UILabel>();
         label.depth = 9;
         b.SetActive(false);
-        Give("empty", new GameObject("Empty"));
+        SetGlobal("empty", new GameObject("Empty"));
         Assert.Equal("9,19,0", Lua(@"local m = GameUtil.GetMaxNGUIDepthRecursively(ui) GameUtil.AddNGUIDepthRecursively(ui, 10)
             return m, GameUtil.GetMaxNGUIDepthRecursively(ui), GameUtil.GetMaxNGUIDepthRecursively(empty)"));
         Assert.Equal("12,15,19", panel.depth + "," + sprite.depth + "," + label.depth);
@@ -315,7 +308,7 @@ public class GameUtilStatTests : LuaTest
     [Fact]
     public void UIReleaseInactiveDestroysClosedChildren()
     {
-        GameObject root = Give("root", new GameObject("Root"));
+        GameObject root = SetGlobal("root", new GameObject("Root"));
         GameObject open = new GameObject("Open"), closed = new GameObject("Closed"), inner = new GameObject("Inner");
         open.transform.SetParent(root.transform);
         closed.transform.SetParent(root.transform);
@@ -331,8 +324,7 @@ public class GameUtilStatTests : LuaTest
     public void FontGetsTheRequestedCharacters()
     {
         Font font = new Font();
-        LuaStatic.addGameObject2Lua(L, font, "Font");
-        LuaDLL.lua_setglobal(L, "font");
+        SetGlobal("font", font, "Font");
         Lua("GameUtil.FontRequestCharactersInTexture(font, 'ab', 20) GameUtil.FontRequestCharactersInTexture(font, 'b', 20)");
         Assert.Equal("a20,b20", string.Join(",", Array.ConvertAll(font.characterInfo, c => (char)c.index + "" + c.size)));
     }
@@ -437,8 +429,8 @@ public class GameUtilStatTests : LuaTest
         {
             Settings($"code_version=1.0.0\nres_version=1.2\ndir_url={server.Url}dir\n");
             // As the example host: a cooldown icon and a countdown label on the UI.
-            UISprite icon = Give("cdIcon", new GameObject("CoolDownIcon")).AddComponent<UISprite>();
-            UILabel time = Give("cdTime", new GameObject("CountDownTime")).AddComponent<UILabel>();
+            UISprite icon = SetGlobal("cdIcon", new GameObject("CoolDownIcon")).AddComponent<UISprite>();
+            UILabel time = SetGlobal("cdTime", new GameObject("CountDownTime")).AddComponent<UILabel>();
             wLua.L.DoFile(Path.Combine(dir, "example", "debug.lua"));
             PumpUntil(() => Logs.Exists(l => l.StartsWith("Log: dir version:")) && Time.time > 5f, 1f / 30f);
 
@@ -471,7 +463,7 @@ public class GameUtilStatTests : LuaTest
     [Fact]
     public void WrongArgumentTypesGiveTheirMessages()
     {
-        Give("go", new GameObject("Go"));
+        SetGlobal("go", new GameObject("Go"));
         string[] cases = {
             "ShowFPS(1)", "ShowFPS: param 1 must be boolean",
             "ShowStat(nil)", "ShowStat: param 1 must be boolean",

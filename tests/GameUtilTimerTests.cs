@@ -56,8 +56,7 @@ public class GameUtilTimerTests : LuaTest
     public void ObjectTimerDiesWithItsObject()
     {
         GameObject owner = new GameObject("owner");
-        LuaStatic.addGameObject2Lua(L, owner, "GameObject");
-        LuaDLL.lua_setglobal(L, "owner");
+        SetGlobal("owner", owner);
         Lua("t = GameUtil.AddTimer(owner, 0.25, false, cb)");
         Assert.Equal(Lua("return t .. ' '"), Frame());
         Object.Destroy(owner);

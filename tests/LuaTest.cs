@@ -32,6 +32,14 @@ public abstract class LuaTest : IDisposable
 
     protected IntPtr L { get { return wLua.L.L; } }
 
+    /// <summary>Hands a C# object to Lua as a global, bound to the Lua class typeName.</summary>
+    protected GameObject SetGlobal(string name, object o, string typeName = "GameObject")
+    {
+        LuaStatic.addGameObject2Lua(L, o, typeName);
+        LuaDLL.lua_setglobal(L, name);
+        return o as GameObject;
+    }
+
     /// <summary>Runs a chunk and returns its results as strings joined by ","; a Lua error fails the test.</summary>
     protected string Lua(string chunk)
     {

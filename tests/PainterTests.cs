@@ -25,8 +25,7 @@ public class PainterTests : LuaTest
         painter = pad.AddComponent<PixelPainter>();
         painter.image_width = painter.image_height = 100;
         PlayerLoop.RunFrame(1f / 30f);
-        LuaStatic.addGameObject2Lua(L, painter, "PixelPainter");
-        LuaDLL.lua_setglobal(L, "painter");
+        SetGlobal("painter", painter, "PixelPainter");
         Lua("strokes = {} painter:BeginPaint() painter.DrawLineHandle = function(p) strokes[#strokes + 1] = table.concat(p, ' ') end");
     }
 
