@@ -8,7 +8,6 @@ public class PropertyReference
 {
     const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-    public PropertyReference() { }
     public PropertyReference(Component target, string fieldOrPropertyName) { this.target = target; name = fieldOrPropertyName; }
 
     public Component target { get; set; }
@@ -52,8 +51,8 @@ public class PropertyReference
 
 public class PropertyBinding : MonoBehaviour
 {
-    public enum UpdateCondition { OnStart = 0, OnUpdate = 1, OnLateUpdate = 2, OnFixedUpdate = 3 }
-    public enum Direction { SourceUpdatesTarget = 0, TargetUpdatesSource = 1, BiDirectional = 2 }
+    public enum UpdateCondition { OnStart = 0, OnUpdate = 1, OnLateUpdate = 2 }
+    public enum Direction { SourceUpdatesTarget = 0, TargetUpdatesSource = 1 }
 
     public PropertyReference source { get; set; }
     public PropertyReference target { get; set; }

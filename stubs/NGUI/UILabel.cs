@@ -8,7 +8,7 @@ public class UIFont : MonoBehaviour
 
 public class UILabel : UIWidget
 {
-    public enum Effect { None = 0, Shadow = 1, Outline = 2, Outline8 = 3 }
+    public enum Effect { Shadow = 1 }
 
     public string text { get; set; } = "";
     public UIFont bitmapFont { get; set; }

@@ -11,7 +11,6 @@ namespace UnityEngine
         float? fixedAspect;
 
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
@@ -22,8 +21,6 @@ namespace UnityEngine
             get { return fixedAspect ?? (Screen.height == 0 ? 1f : (float)Screen.width / Screen.height); }
             set { fixedAspect = value; }
         }
-
-        public void ResetAspect() { fixedAspect = null; }
 
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
@@ -51,19 +48,6 @@ namespace UnityEngine
         {
             halfH = orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * z;
             halfW = halfH * aspect;
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Transform t = transform;
-            Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
-            float halfW, halfH;
-            HalfExtents(local.z, out halfW, out halfH);
-            if (halfW == 0f || halfH == 0f) return new Vector3(pixelWidth * 0.5f, pixelHeight * 0.5f, local.z);
-            return new Vector3(
-                (local.x / halfW + 1f) * 0.5f * pixelWidth,
-                (local.y / halfH + 1f) * 0.5f * pixelHeight,
-                local.z);
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 position)

@@ -8,11 +8,6 @@ namespace UnityEngine
 {
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSave = 4,
-        NotEditable = 8,
         HideAndDontSave = 13,
     }
 
@@ -63,8 +58,6 @@ namespace UnityEngine
             else PlayerLoop.ScheduleDestroy(o, Time.time + t);
         }
 
-        public static void DestroyImmediate(Object o) { Destroy(o); }
-
         internal virtual void DestroyNow() { destroyed = true; }
 
         internal Object CloneRaw() { return (Object)MemberwiseClone(); }
@@ -106,7 +99,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return go == null ? default(T) : go.GetComponent<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
 
         internal override void DestroyNow()
         {
@@ -124,7 +116,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isActiveAndEnabled { get { return enabled && go != null && go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -195,8 +186,6 @@ namespace UnityEngine
         bool selfActive = true;
         internal bool inScene;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, true) { }
 
         // Resources.Load makes prefab stand-ins outside the scene (not found, not updated).
@@ -210,7 +199,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return tr; } }
-        public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeSelf { get { return selfActive; } }
@@ -270,13 +258,6 @@ namespace UnityEngine
             foreach (Component c in components)
                 if (c is T) return (T)(object)c;
             return default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-                if (type.IsInstanceOfType(c)) return c;
-            return null;
         }
 
         public T[] GetComponents<T>()

@@ -7,7 +7,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2,
     }
 
@@ -15,8 +14,6 @@ namespace UnityEngine
     public enum RemoteNotificationType
     {
         None = 0,
-        Badge = 1,
-        Sound = 2,
         Alert = 4,
     }
 

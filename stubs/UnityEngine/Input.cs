@@ -45,7 +45,6 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { return touches[index]; }
         public static bool GetKeyDown(KeyCode key) { return downs.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return ups.Contains(key); }
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
 
         public static float GetAxis(string axisName)
         {

@@ -9,7 +9,6 @@ namespace UnityEngine
     public enum ParticleSystemSimulationSpace
     {
         Local = 0,
-        World = 1,
     }
 
     public class ParticleSystem : Component
@@ -25,12 +24,7 @@ namespace UnityEngine
             public Color32 color { get; set; }
         }
 
-        public struct CollisionEvent
-        {
-            public Vector3 intersection { get; set; }
-            public Vector3 normal { get; set; }
-            public Vector3 velocity { get; set; }
-        }
+        public struct CollisionEvent { }
 
         List<Particle> particles = new List<Particle>();
 

@@ -34,24 +34,15 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
         public Collider collider { get; internal set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        public const int IgnoreRaycastLayer = 4;
-        public const int AllLayers = -1;
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             return Cast(origin, 0f, direction, out hitInfo, maxDistance, layerMask);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit hit;
-            return Cast(origin, 0f, direction, out hit, maxDistance, layerMask);
         }
 
         // The hit point is the point of the box nearest the sphere's centre at contact.

@@ -1,19 +1,15 @@
 // Stand-in for Unity's player loop and Time: the host calls PlayerLoop.RunFrame once per frame.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 
 namespace UnityEngine
 {
     public static class Time
     {
-        static readonly Stopwatch clock = Stopwatch.StartNew();
-
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
     }
 
     public static class PlayerLoop

@@ -9,9 +9,6 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5,
     }
@@ -110,8 +107,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] EncodeToJPG() { return EncodeToJPG(75); }
-
         public byte[] EncodeToJPG(int quality)
         {
             using (MemoryStream ms = new MemoryStream())
@@ -167,14 +162,11 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public Texture mainTexture { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        public Material material { get; set; }
     }
 
     public class LineRenderer : Renderer
@@ -188,7 +180,6 @@ namespace UnityEngine
         public float endWidth { get; private set; } = 1f;
         public Color startColor { get; private set; } = Color.white;
         public Color endColor { get; private set; } = Color.white;
-        public int positionCount { get { return positions.Length; } }
 
         public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
         public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
@@ -209,17 +200,12 @@ namespace UnityEngine
 
     public enum LightType
     {
-        Spot = 0,
-        Directional = 1,
         Point = 2,
-        Area = 3,
     }
 
     public enum LightShadows
     {
         None = 0,
-        Hard = 1,
-        Soft = 2,
     }
 
     public sealed class Light : Behaviour

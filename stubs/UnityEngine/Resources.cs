@@ -14,11 +14,7 @@ namespace UnityEngine
     {
         byte[] data;
 
-        public TextAsset() : this(new byte[0]) { }
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
         internal TextAsset(byte[] bytes) { data = bytes; }
-
-        public byte[] bytes { get { return (byte[])data.Clone(); } }
 
         public string text
         {
@@ -49,8 +45,6 @@ namespace UnityEngine
             cache[key] = o;
             return o;
         }
-
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 
         public static void UnloadUnusedAssets() { cache.Clear(); }
 

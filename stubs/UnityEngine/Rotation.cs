@@ -29,8 +29,6 @@ namespace UnityEngine
             return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         }
 
-        public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
-
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
@@ -154,40 +152,6 @@ namespace UnityEngine
         public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 1f - 1e-6f; }
         public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
-        // Degrees in 0..360, X in -90..90 before wrapping.
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                float m01 = 2f * (x * y - w * z), m11 = 1f - 2f * (x * x + z * z);
-                float m02 = 2f * (x * z + w * y), m22 = 1f - 2f * (x * x + y * y);
-                float m10 = 2f * (x * y + w * z), m12 = 2f * (y * z - w * x);
-                float m00 = 1f - 2f * (y * y + z * z), m20 = 2f * (x * z - w * y);
-                float ex, ey, ez;
-                float sx = Mathf.Clamp(-m12, -1f, 1f);
-                ex = (float)Math.Asin(sx);
-                if (Math.Abs(sx) < 0.99999f)
-                {
-                    ey = (float)Math.Atan2(m02, m22);
-                    ez = (float)Math.Atan2(m10, m11);
-                }
-                else
-                {
-                    ey = (float)Math.Atan2(-m20, m00);
-                    ez = 0f;
-                }
-                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-            }
-            set { this = Euler(value); }
-        }
-
-        static float Wrap(float deg)
-        {
-            deg %= 360f;
-            if (deg < 0f) deg += 360f;
-            return deg >= 360f ? 0f : deg + 0f;
-        }
-
         public override bool Equals(object o)
         {
             if (!(o is Quaternion)) return false;
@@ -241,10 +205,8 @@ namespace UnityEngine
         }
 
         public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-        public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
 
         public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
-        public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
@@ -275,18 +237,6 @@ namespace UnityEngine
             m.m20 = 2f * (xz - wy) * s.x; m.m21 = 2f * (yz + wx) * s.y; m.m22 = (1f - 2f * (xx + yy)) * s.z; m.m23 = pos.z;
             m.m33 = 1f;
             return m;
-        }
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 r = new Matrix4x4();
-                for (int i = 0; i < 4; i++)
-                    for (int j = 0; j < 4; j++)
-                        r[i, j] = this[j, i];
-                return r;
-            }
         }
 
         // General inverse by Gauss-Jordan elimination (in double); a singular matrix gives zero.
@@ -324,27 +274,12 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector4 r = this * new Vector4(p.x, p.y, p.z, 1f);
-            float w = r.w == 0f ? 1f : r.w;
-            return new Vector3(r.x / w, r.y / w, r.z / w);
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
             return new Vector3(
                 m00 * p.x + m01 * p.y + m02 * p.z + m03,
                 m10 * p.x + m11 * p.y + m12 * p.z + m13,
                 m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
         }
 
         public override string ToString()

@@ -20,8 +20,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root { get { Transform t = this; while (t.parentTr != null) t = t.parentTr; return t; } }
-
         public void SetParent(Transform p) { SetParent(p, true); }
 
         public void SetParent(Transform p, bool worldPositionStays)
@@ -48,21 +46,6 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
-        // A direct child by name; "a/b" walks down the path.
-        public Transform Find(string childName)
-        {
-            Transform t = this;
-            foreach (string part in childName.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform c in t.children)
-                    if (c.name == part) { next = c; break; }
-                if (next == null) return null;
-                t = next;
-            }
-            return t;
-        }
-
         public Vector3 position
         {
             get { return parentTr == null ? localPosition : parentTr.localToWorldMatrix.MultiplyPoint3x4(localPosition); }
@@ -87,9 +70,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
@@ -97,15 +77,6 @@ namespace UnityEngine
         }
 
         public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir, worldUp);
-        }
-
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -117,10 +88,5 @@ namespace UnityEngine
         }
 
         public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-
-        public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
-        public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
     }
 }

@@ -20,8 +20,6 @@ namespace UnityEngine
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
 
         public static bool operator ==(Color x, Color y)
         {
@@ -85,7 +83,6 @@ namespace UnityEngine
         public float yMax { get { return Math.Max(yPos, yPos + h); } set { h = value - yPos; } }
 
         public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-        public bool Contains(Vector3 p) { return Contains(new Vector2(p.x, p.y)); }
 
         public override string ToString()
         {
@@ -101,13 +98,6 @@ namespace UnityEngine
         {
             { "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 }, { "Terrain", 8 },
         };
-
-        int mask;
-
-        public int value { get { return mask; } set { mask = value; } }
-
-        public static implicit operator int(LayerMask m) { return m.mask; }
-        public static implicit operator LayerMask(int v) { LayerMask m = new LayerMask(); m.mask = v; return m; }
 
         public static int NameToLayer(string layerName)
         {

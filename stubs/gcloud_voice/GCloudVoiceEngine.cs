@@ -4,7 +4,6 @@
 // id in Path.GetTempPath()/gcloud_voice_stub, readable via LastFileID. Not thread-safe.
 
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -25,7 +24,6 @@ namespace gcloud_voice
         private GCloudVoiceRole role;
         private int micVolume = 100, speakerVolume = 100, maxMessageMs = 60000;
         private long playLengthMs;
-        private readonly HashSet<int> forbiddenMembers = new HashSet<int>();
         private readonly Stopwatch recordClock = new Stopwatch(), playClock = new Stopwatch();
 
         // What the calls set, readable for checks.
@@ -34,10 +32,8 @@ namespace gcloud_voice
         public bool LogEnabled { get; private set; }
         public bool SpeakerOn { get; private set; }
         public (uint EventRequestID, uint EventCode, uint Param, uint[] Bytes) LastInvoke { get; private set; }
-        public GCloudVoiceMode Mode => mode;
-        /// <summary>The joined room, or null, and the role and member id it was joined with.</summary>
+        /// <summary>The joined room, or null, and the member id it was joined with.</summary>
         public string RoomName { get; private set; }
-        public GCloudVoiceRole Role => role;
         public int MemberID { get; private set; }
         public bool IsMicOpen { get; private set; }
         public bool IsSpeakerOpen { get; private set; }
@@ -47,7 +43,6 @@ namespace gcloud_voice
         public bool IsPlaying => playPath != null && playClock.ElapsedMilliseconds < playLengthMs;
         /// <summary>The id given by the last successful UploadRecordedFile, or null.</summary>
         public string LastFileID { get; private set; }
-        public bool IsMemberForbidden(int memberID) => forbiddenMembers.Contains(memberID);
 
         // ---- Setup and lifecycle ----
 
@@ -83,7 +78,7 @@ namespace gcloud_voice
         public override int JoinFMRoom(string roomName, int msTimeout) =>
             Join(roomName, "", 0, GCloudVoiceRole.AUDIENCE, msTimeout);
         public override int QuitRoom(string roomName, int msTimeout) =>
-            Run(() => { RoomName = null; IsMicOpen = IsSpeakerOpen = false; forbiddenMembers.Clear(); },
+            Run(() => { RoomName = null; IsMicOpen = IsSpeakerOpen = false; },
                 Ready(), When(string.IsNullOrEmpty(roomName), GCLOUD_VOICE_PARAM_NULL), When(roomName != RoomName, GCLOUD_VOICE_QUIT_ROOMNAME_ERR));
         public override int OpenMic() =>
             Run(() => IsMicOpen = true, InRoom(), When(IsPaused, GCLOUD_VOICE_MODE_STATE_ERR),
@@ -92,7 +87,7 @@ namespace gcloud_voice
         public override int OpenSpeaker() => Run(() => IsSpeakerOpen = true, InRoom(), When(IsPaused, GCLOUD_VOICE_MODE_STATE_ERR));
         public override int CloseSpeaker() => Run(() => IsSpeakerOpen = false, InRoom());
         public override int ForbidMemberVoice(int memberID, bool enable) =>
-            Run(() => { if (enable) forbiddenMembers.Add(memberID); else forbiddenMembers.Remove(memberID); }, InRoom());
+            Run(null, InRoom());
 
         // ---- Voice messages: Messages mode (Translation too for the key and SpeechToText) ----
 
