@@ -69,6 +69,8 @@ static class Program
         LuaDLL.lua_setglobal(wLua.L.L, "painter");
         LuaStatic.addGameObject2Lua(wLua.L.L, GameObject.Find("HostPlayer"), "GameObject");
         LuaDLL.lua_setglobal(wLua.L.L, "host");
+        LuaStatic.addGameObject2Lua(wLua.L.L, mainCamera, "GameObject");
+        LuaDLL.lua_setglobal(wLua.L.L, "mainCamera");
         LuaStatic.addGameObject2Lua(wLua.L.L, cdIcon, "GameObject");
         LuaDLL.lua_setglobal(wLua.L.L, "cdIcon");
         LuaStatic.addGameObject2Lua(wLua.L.L, cdTime, "GameObject");

@@ -21,3 +21,15 @@ print("pitch 60 degrees further down, clamped to -45:", pitch)
 -- Back behind the host at once: 8 m, the follow pitch for that distance, the host's heading.
 MainCamera.resetcamera(true)
 print("after resetcamera(true):", MainCamera.GetCameraParam())
+
+-- Over the frames: the camera stays behind and above the host (8 m, the follow pitch) while a move
+-- behaviour walks the host 6 m along +Z. mainCamera is the "Main Camera" object, handed over by the host.
+local host = MainCamera.host
+GameUtil.AddECObjectComponent(host)
+GameUtil.AddMoveBehavior(host, {x = 0, y = 0, z = 6}, 4, function() print("host arrived") end)
+GameUtil.AddGlobalTimer(0.5, false, function()
+    local hx, hy, hz = GameUtil.RawGetPosition(host)
+    local cx, cy, cz = GameUtil.RawGetPosition(mainCamera)
+    print(string.format("host (%.1f, %.1f, %.1f)  camera (%.1f, %.1f, %.1f)  %.1f m away",
+        hx, hy, hz, cx, cy, cz, GameUtil.Distance({x = hx, y = hy, z = hz}, {x = cx, y = cy, z = cz})))
+end)
