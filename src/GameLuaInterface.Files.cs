@@ -220,24 +220,33 @@ public partial class GameLuaInterface
 	}
 
 	// Keeps the Lua function at idx and gives the done of a web job: it calls the function once with
-	// ok (and the reply, nil if none came, when withReply), then lets it go. It does nothing once the
-	// Lua state it belongs to has closed.
+	// ok (and the reply, nil if none came, when withReply).
 	static Action<bool, byte[]> WebCallback(IntPtr L, int idx, bool withReply)
+	{
+		Action<Func<IntPtr, int>> call = OnceCallback(L, idx);
+		return (ok, reply) => call(s =>
+		{
+			lDLL.lua_pushboolean(s, ok);
+			if (!withReply) return 1;
+			if (reply == null) lDLL.lua_pushnil(s);
+			else lDLL.lua_pushlstring(s, reply, reply.Length);
+			return 2;
+		});
+	}
+
+	// Keeps the Lua function at idx; the action given calls it once with the arguments its pusher
+	// pushes (returning their count), then lets it go. It does nothing once the Lua state it belongs
+	// to has closed.
+	static Action<Func<IntPtr, int>> OnceCallback(IntPtr L, int idx)
 	{
 		lDLL.lua_pushvalue(L, idx);
 		int cb = lDLL.luaL_ref(L, lInx.LUA_REGISTRYINDEX);
 		LuaState state = wLua.L;
-		return (ok, reply) =>
+		return push =>
 		{
 			if (wLua.L != state) return;
 			lDLL.lua_rawgeti(state.L, lInx.LUA_REGISTRYINDEX, cb);
-			lDLL.lua_pushboolean(state.L, ok);
-			if (withReply)
-			{
-				if (reply == null) lDLL.lua_pushnil(state.L);
-				else lDLL.lua_pushlstring(state.L, reply, reply.Length);
-			}
-			state.Call(withReply ? 2 : 1);
+			state.Call(push(state.L));
 			lDLL.luaL_unref(state.L, lInx.LUA_REGISTRYINDEX, cb);
 		};
 	}

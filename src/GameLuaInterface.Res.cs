@@ -119,20 +119,11 @@ public partial class GameLuaInterface
 	}
 
 	// Keeps the Lua function at idx and gives the callback of a load: it calls the function once with
-	// the asset (nil if none), then lets it go; nothing once its Lua state has closed.
+	// the asset (nil if none).
 	static Action<Object> LoadCallback(IntPtr L, int idx)
 	{
-		lDLL.lua_pushvalue(L, idx);
-		int cb = lDLL.luaL_ref(L, lInx.LUA_REGISTRYINDEX);
-		LuaState state = wLua.L;
-		return asset =>
-		{
-			if (wLua.L != state) return;
-			lDLL.lua_rawgeti(state.L, lInx.LUA_REGISTRYINDEX, cb);
-			lStat.addGameObject2Lua(state.L, asset);
-			state.Call(1);
-			lDLL.luaL_unref(state.L, lInx.LUA_REGISTRYINDEX, cb);
-		};
+		Action<Func<IntPtr, int>> call = OnceCallback(L, idx);
+		return asset => call(s => { lStat.addGameObject2Lua(s, asset); return 1; });
 	}
 
 	// Lua "SyncLoad": the asset at path under the assets folder, or nil.
