@@ -40,7 +40,9 @@ function createcstable(mt, X, cls)
     end
     cls.__newindex = function(t, k, v)
         local set = type(k) == 'string' and mt['set_' .. k]
-        if set then set(v) else rawset(t, k, v) end
+        if set then set(v)
+        elseif type(k) == 'string' and mt['get_' .. k] ~= nil then error('cannot set ' .. k .. ' of ' .. tostring(X.name), 2)
+        else rawset(t, k, v) end
     end
 end";
 

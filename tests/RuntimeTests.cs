@@ -42,6 +42,27 @@ public class RuntimeTests : LuaTest
     }
 
     [Fact]
+    public void LuaErrorInsideCSharpCallComesBackWithoutEndingTheProcess()
+    {
+        string dir = TempDir();
+        // The wrapper indexes the byte array as a table: Lua's error, then a C# exception, in one state.
+        Assert.Equal("false,attempt to index a userdata value,false", Lua($@"local sw = StreamWriter.StreamWriter(FileStream.FileStream('{dir}/x.txt', FileMode.Create))
+            local ok, e = pcall(StreamWriter.Write_3, sw, Encoding.UTF8:GetBytes('xyz'))
+            return ok, e, (pcall(FileInfo.FileInfo, nil))"));
+        Assert.Contains("Value cannot be null", LuaError("FileInfo.FileInfo(nil)"));
+    }
+
+    [Fact]
+    public void MissingEntryFileIsLoggedAndTheGameGoesOn()
+    {
+        PlayerLoop.Reset();
+        new GameObject("GameInst").AddComponent<ECGameInst>().EntryLuaFile = "no_such.lua";
+        PlayerLoop.RunFrame(0.1f);
+        Assert.Contains("Error: cannot open no_such.lua: No such file or directory", Logs);
+        Assert.Equal("FileInfo", Lua("return FileInfo.name"));
+    }
+
+    [Fact]
     public void ErrorInCalledLuaFunctionIsLoggedAndCallReturns()
     {
         Lua("function Boom() error('boom') end");
@@ -68,6 +89,9 @@ public class RuntimeTests : LuaTest
         Lua("DecoderFallback.Custom = 5");
         Assert.Equal("5", Lua("return rawget(DecoderFallback, 'Custom')"));
         Assert.Contains("cannot set", LuaError($"FileInfo.FileInfo('{dir}/f.txt').Nope = 1"));
+        // a static with a getter and no setter refuses the write and keeps following its source
+        Assert.Contains("cannot set LodIndex of FxCacheMan", LuaError("FxCacheMan.LodIndex = 1"));
+        Assert.Equal("0,2", Lua("FxCacheMan.lodLevel = 100 local high = FxCacheMan.LodIndex FxCacheMan.lodLevel = 0 return high, FxCacheMan.LodIndex"));
     }
 
     [Fact]

@@ -80,15 +80,13 @@ namespace LuaInterface
         [DllImport(LIB, EntryPoint = "lua_pushlstring")] static extern void lua_pushlstring_native(IntPtr L, byte[] s, UIntPtr len);
         [DllImport(LIB, EntryPoint = "lua_pushboolean")] static extern void lua_pushboolean_native(IntPtr L, int b);
         [DllImport(LIB)] static extern void lua_pushcclosure(IntPtr L, IntPtr fn, int n);
-        [DllImport(LIB)] public static extern void lua_gettable(IntPtr L, int idx);
-        [DllImport(LIB)] public static extern void lua_getfield(IntPtr L, int idx, string k);
+        [DllImport(LIB, EntryPoint = "lua_getfield")] static extern void lua_getfield_native(IntPtr L, int idx, string k);
         [DllImport(LIB)] public static extern void lua_rawget(IntPtr L, int idx);
         [DllImport(LIB)] public static extern void lua_rawgeti(IntPtr L, int idx, int n);
         [DllImport(LIB)] public static extern void lua_createtable(IntPtr L, int narr, int nrec);
         [DllImport(LIB)] public static extern IntPtr lua_newuserdata(IntPtr L, UIntPtr size);
         [DllImport(LIB)] public static extern int lua_getmetatable(IntPtr L, int idx);
-        [DllImport(LIB)] public static extern void lua_settable(IntPtr L, int idx);
-        [DllImport(LIB)] public static extern void lua_setfield(IntPtr L, int idx, string k);
+        [DllImport(LIB, EntryPoint = "lua_setfield")] static extern void lua_setfield_native(IntPtr L, int idx, string k);
         [DllImport(LIB)] public static extern void lua_rawset(IntPtr L, int idx);
         [DllImport(LIB)] public static extern void lua_rawseti(IntPtr L, int idx, int n);
         [DllImport(LIB)] public static extern int lua_setmetatable(IntPtr L, int idx);
@@ -99,6 +97,7 @@ namespace LuaInterface
         [DllImport(LIB)] public static extern int lua_gc(IntPtr L, int what, int data);
         [DllImport(LIB)] public static extern int lua_sethook(IntPtr L, LuaHook f, int mask, int count);
         [DllImport(LIB)] public static extern int lua_getinfo(IntPtr L, string what, IntPtr ar);
+        [DllImport(LIB)] public static extern int luaL_loadfile(IntPtr L, string filename);
 
         public static int luaL_loadbuffer(IntPtr L, string chunk, string name)
         {
@@ -169,6 +168,112 @@ namespace LuaInterface
             throw new LuaException(lua_tostring(L, -1) ?? "error object is not a string");
         }
 
+        // t[k] and t[k] = v may run metamethods or raise "attempt to index", whose longjmp must not
+        // cross a C# frame: a table with no metatable is accessed raw, anything else by these Lua
+        // functions under lua_pcall, and their error comes back as a LuaException. v(t) keeps the
+        // message free of a variable name, as when Lua's C API raises it.
+        const string AccessChunk =
+            "local function v(t) return t end return function(t, k) return v(t)[k] end, function(t, k, x) v(t)[k] = x end";
+        const string AccessPrefix = "cs_access:1: ";
+
+        static bool IsPlainTable(IntPtr L, int idx)
+        {
+            if (!lua_istable(L, idx)) return false;
+            if (lua_getmetatable(L, idx) == 0) return true;
+            lua_pop(L, 1);
+            return false;
+        }
+
+        /// <summary>Pushes the getter (set false) or setter (set true) of AccessChunk, loaded once per state.</summary>
+        static void PushAccess(IntPtr L, bool set)
+        {
+            lua_getfield_native(L, LuaIndexes.LUA_REGISTRYINDEX, "cs_get");
+            if (lua_isnil(L, -1))
+            {
+                lua_pop(L, 1);
+                luaL_loadbuffer(L, AccessChunk, "=cs_access");
+                lua_pcall(L, 0, 2, 0);
+                lua_setfield_native(L, LuaIndexes.LUA_REGISTRYINDEX, "cs_set");
+                lua_setfield_native(L, LuaIndexes.LUA_REGISTRYINDEX, "cs_get");
+                lua_getfield_native(L, LuaIndexes.LUA_REGISTRYINDEX, "cs_get");
+            }
+            if (set)
+            {
+                lua_pop(L, 1);
+                lua_getfield_native(L, LuaIndexes.LUA_REGISTRYINDEX, "cs_set");
+            }
+        }
+
+        /// <summary>Calls the accessor pushed below its nArgs arguments; on an error, drops the stack to keep slots and throws it.</summary>
+        static void CallAccess(IntPtr L, int nArgs, int nResults, int keep)
+        {
+            if (lua_pcall(L, nArgs, nResults, 0) == 0) return;
+            string msg = lua_tostring(L, -1) ?? "error object is not a string";
+            lua_settop(L, keep);
+            throw new LuaException(msg.StartsWith(AccessPrefix) ? msg.Substring(AccessPrefix.Length) : msg);
+        }
+
+        static int AbsIndex(IntPtr L, int idx)
+        {
+            return idx < 0 && idx > LuaIndexes.LUA_REGISTRYINDEX ? lua_gettop(L) + idx + 1 : idx;
+        }
+
+        /// <summary>Pops the key and pushes t[k] for the value t at idx.</summary>
+        public static void lua_gettable(IntPtr L, int idx)
+        {
+            idx = AbsIndex(L, idx);
+            if (IsPlainTable(L, idx)) { lua_rawget(L, idx); return; }
+            int keep = lua_gettop(L) - 1;
+            PushAccess(L, false);
+            lua_pushvalue(L, idx);
+            lua_pushvalue(L, -3);
+            CallAccess(L, 2, 1, keep);
+            lua_remove(L, -2);
+        }
+
+        /// <summary>Pushes t[k] for the value t at idx.</summary>
+        public static void lua_getfield(IntPtr L, int idx, string k)
+        {
+            idx = AbsIndex(L, idx);
+            if (IsPlainTable(L, idx)) { lua_getfield_native(L, idx, k); return; }
+            PushAccess(L, false);
+            lua_pushvalue(L, idx);
+            lua_pushstring(L, k);
+            CallAccess(L, 2, 1, lua_gettop(L) - 3);
+        }
+
+        /// <summary>Pops the key and the value above it and does t[k] = v for the value t at idx.</summary>
+        public static void lua_settable(IntPtr L, int idx)
+        {
+            idx = AbsIndex(L, idx);
+            if (IsPlainTable(L, idx) && !lua_isnil(L, -2) && !(lua_type(L, -2) == (int)LuaTypes.LUA_TNUMBER && double.IsNaN(lua_tonumber(L, -2))))
+            {
+                lua_rawset(L, idx);
+                return;
+            }
+            int keep = lua_gettop(L) - 2;
+            PushAccess(L, true);
+            lua_pushvalue(L, idx);
+            lua_pushvalue(L, -4);
+            lua_pushvalue(L, -4);
+            CallAccess(L, 3, 0, keep);
+            lua_pop(L, 2);
+        }
+
+        /// <summary>Pops the value and does t[k] = v for the value t at idx.</summary>
+        public static void lua_setfield(IntPtr L, int idx, string k)
+        {
+            idx = AbsIndex(L, idx);
+            if (IsPlainTable(L, idx)) { lua_setfield_native(L, idx, k); return; }
+            int keep = lua_gettop(L) - 1;
+            PushAccess(L, true);
+            lua_pushvalue(L, idx);
+            lua_pushstring(L, k);
+            lua_pushvalue(L, -4);
+            CallAccess(L, 3, 0, keep);
+            lua_pop(L, 1);
+        }
+
         static readonly List<LuaCSFunction> functions = new List<LuaCSFunction>();
         static readonly LuaCSFunction trampoline = Trampoline;
         static readonly IntPtr trampolinePtr = Marshal.GetFunctionPointerForDelegate(trampoline);
@@ -207,14 +312,14 @@ namespace LuaInterface
         {
             int id;
             lock (functions) { id = functions.Count; functions.Add(f); }
-            lua_getfield(L, LuaIndexes.LUA_REGISTRYINDEX, "cs_wrapper");
+            lua_getfield_native(L, LuaIndexes.LUA_REGISTRYINDEX, "cs_wrapper");
             if (lua_isnil(L, -1))
             {
                 lua_pop(L, 1);
                 luaL_loadbuffer(L, WrapperChunk, "=cs_wrapper");
                 lua_pcall(L, 0, 1, 0);
                 lua_pushvalue(L, -1);
-                lua_setfield(L, LuaIndexes.LUA_REGISTRYINDEX, "cs_wrapper");
+                lua_setfield_native(L, LuaIndexes.LUA_REGISTRYINDEX, "cs_wrapper");
             }
             lua_pushinteger(L, id);
             lua_pushcclosure(L, trampolinePtr, 1);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Text;
 
 namespace LuaInterface
@@ -60,18 +59,24 @@ namespace LuaInterface
         /// <summary>Runs a chunk of Lua code; a load error goes to Debug.LogError.</summary>
         public void DoString(string chunk, string chunkName = "chunk")
         {
-            if (LuaDLL.luaL_loadbuffer(L, chunk, chunkName) != 0)
+            Run(LuaDLL.luaL_loadbuffer(L, chunk, chunkName));
+        }
+
+        /// <summary>Runs a Lua file; a file that can't be read or loaded goes to Debug.LogError.</summary>
+        public void DoFile(string path)
+        {
+            Run(LuaDLL.luaL_loadfile(L, path));
+        }
+
+        void Run(int loadStatus)
+        {
+            if (loadStatus != 0)
             {
                 UnityEngine.Debug.LogError(LuaDLL.lua_tostring(L, -1));
                 LuaDLL.lua_pop(L, 1);
                 return;
             }
             Call(0);
-        }
-
-        public void DoFile(string path)
-        {
-            DoString(File.ReadAllText(path), "@" + path);
         }
 
         public void Close()
