@@ -143,7 +143,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int GetDiskFreeSpace(IntPtr L)
 	{
-		lDLL.lua_pushnumber(L, new DriveInfo(Path.GetPathRoot(Application.persistentDataPath)).AvailableFreeSpace);
+		lDLL.lua_pushnumber(L, new DriveInfo(Application.persistentDataPath).AvailableFreeSpace);
 		return 1;
 	}
 

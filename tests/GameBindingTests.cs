@@ -8,6 +8,8 @@ using Xunit;
 /// <summary>The effects pool, the property binding, the input field and the skill data, through Lua.</summary>
 public class GameBindingTests : LuaTest
 {
+    public GameBindingTests() { PrefabAssets("Fx/hit", "Fx/a", "Fx/b", "Fx/r"); }
+
     [Fact]
     public void FxRequestPlayGiveBackAndLodIndex()
     {

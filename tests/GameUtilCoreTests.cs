@@ -209,6 +209,7 @@ public class GameUtilCoreTests : LuaTest
     [Fact]
     public void HudTextFloatsInItsFontAndGoes()
     {
+        PrefabAssets("fonts/hud");
         UIFont font = ((GameObject)Resources.Load("fonts/hud")).AddComponent<UIFont>();
         GameObject host = new GameObject("HostPlayer");
         host.AddComponent<ECObjectComponent>();

@@ -55,13 +55,14 @@ public class GameUtilResTests : LuaTest
     }
 
     // A mono 8-bit WAV at 1000 samples a second.
+    // 16-bit stereo at 1000 samples a second: 4000 bytes a second.
     internal static byte[] Wav(float seconds)
     {
-        int n = (int)(1000 * seconds);
+        int n = (int)(4000 * seconds);
         MemoryStream m = new MemoryStream();
         BinaryWriter w = new BinaryWriter(m);
-        w.Write("RIFF"u8); w.Write(36 + n); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
-        w.Write(1000); w.Write(1000); w.Write((short)1); w.Write((short)8); w.Write("data"u8); w.Write(n); w.Write(new byte[n]);
+        w.Write("RIFF"u8); w.Write(36 + n); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)2);
+        w.Write(1000); w.Write(4000); w.Write((short)4); w.Write((short)16); w.Write("data"u8); w.Write(n); w.Write(new byte[n]);
         return m.ToArray();
     }
 
@@ -241,6 +242,7 @@ public class GameUtilResTests : LuaTest
     [Fact]
     public void RequestFxPlaysAnEffectAtThePosition()
     {
+        PrefabAssets("Fx/hit");
         Assert.Equal("true,3,nil", Lua(@"fx = GameUtil.RequestFx('Fx/hit', {x=1, y=2, z=3}, 3)
             FxCacheMan.Instance.maxFxCount = 1
             return fx:IsPlaying(), fx.Duration, GameUtil.RequestFx('Fx/hit', {x=0, y=0, z=0}, 1)"));
@@ -272,6 +274,14 @@ public class GameUtilResTests : LuaTest
         Assert.Equal(0f, AudioListener.volume);
         Assert.Equal("false", Lua("GameUtil.SetSoundMute(false) return GameUtil.GetSoundMute()"));
         Assert.Equal(1f, AudioListener.volume);
+    }
+
+    [Fact]
+    public void APathWithNoAssetFileLoadsAsNilAndAPrefabFileAsABlankObject()
+    {
+        File.WriteAllText(assets + "/ui/panel.prefab", "");
+        Assert.Equal("nil,userdata", Lua("p = GameUtil.SyncLoad('ui/panel') return GameUtil.SyncLoad('ui/none'), type(p)"));
+        Assert.Equal("panel", ((GameObject)Global("p")).name);
     }
 
     [Fact]

@@ -28,6 +28,7 @@ public abstract class LuaTest : IDisposable
     {
         Application.logMessageReceived -= onLog;
         PlayerLoop.Reset();
+        Application.streamingAssetsPath = null;
     }
 
     protected IntPtr L { get { return wLua.L.L; } }
@@ -60,6 +61,18 @@ public abstract class LuaTest : IDisposable
     {
         string r = Lua("local ok, e = pcall(function() " + chunk + "\nend) assert(not ok, 'no error') return e");
         return r;
+    }
+
+    /// <summary>Makes a new assets folder holding an empty prefab file (a blank placeholder) for each path.</summary>
+    protected static void PrefabAssets(params string[] paths)
+    {
+        Application.streamingAssetsPath = TempDir();
+        foreach (string p in paths)
+        {
+            string file = System.IO.Path.Combine(Application.streamingAssetsPath, p + ".prefab");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+            System.IO.File.WriteAllText(file, "");
+        }
     }
 
     protected static string TempDir()

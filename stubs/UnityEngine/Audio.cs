@@ -18,7 +18,7 @@ namespace UnityEngine
             {
                 string id = System.Text.Encoding.ASCII.GetString(data, at, 4);
                 int size = BitConverter.ToInt32(data, at + 4);
-                if (id == "fmt ") byteRate = BitConverter.ToInt32(data, at + 12);
+                if (id == "fmt ") byteRate = BitConverter.ToInt32(data, at + 16);
                 else if (id == "data" && byteRate > 0) return new AudioClip { name = name, length = (float)size / byteRate };
             }
             return null;

@@ -1,8 +1,9 @@
 // Stand-in for Unity's Resources and TextAsset: assets are files under
-// Application.streamingAssetsPath. An image gives a Texture2D, a text file a TextAsset, and a path
-// with neither stands for a prefab and gives a blank GameObject named after its last segment (kept
-// out of the scene, like a prefab asset; Instantiate it to get one in the scene).
-// A .wav file gives an AudioClip.
+// Application.streamingAssetsPath. An image gives a Texture2D, a text file a TextAsset, and an
+// empty file <path>.prefab stands for a prefab (missing art is a blank placeholder) and gives a
+// blank GameObject named after its last segment (kept out of the scene, like a prefab asset;
+// Instantiate it to get one in the scene). A .wav file gives an AudioClip. A path with no asset
+// file gives null, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,6 +63,7 @@ namespace UnityEngine
                 if (File.Exists(full + e)) return Image(full + e, path);
             foreach (string e in textExts)
                 if (File.Exists(full + e)) return Text(full + e, path);
+            if (!File.Exists(full + ".prefab")) return null;
             string last = path.TrimEnd('/');
             last = last.Substring(last.LastIndexOf('/') + 1);
             return new GameObject(last, false);
