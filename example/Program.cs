@@ -54,13 +54,14 @@ static class Program
         PixelPainter painter = pad.AddComponent<PixelPainter>();
         new GameObject("QuitTips").AddComponent<ShowQuitTips>();
         // The ground the host walks on: a box with its top at 0 over x and z in -20..20, and a step
-        // with its top at 1 over x 4..8, z -2..2.
+        // with its top at 1 over x 4..8, z -2..2; both on layer Terrain, which the camera keeps out of.
         GameObject ground = new GameObject("Ground");
         ground.transform.position = new Vector3(0, -0.5f, 0);
         ground.AddComponent<BoxCollider>().size = new Vector3(40, 1, 40);
         GameObject step = new GameObject("Step");
         step.transform.position = new Vector3(6, 0.5f, 0);
         step.AddComponent<BoxCollider>().size = new Vector3(4, 1, 4);
+        ground.layer = step.layer = LayerMask.NameToLayer("Terrain");
 
         // The start frame: ECGameInst starts the Lua state and the pad its canvas; then the pad is
         // handed to Lua as global painter and the entry file runs, so it finds painter there.
