@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using EC;
+using ECSenSima;
 using LuaInterface;
 using UnityEngine;
 
@@ -62,20 +65,43 @@ static class Program
         step.transform.position = new Vector3(6, 0.5f, 0);
         step.AddComponent<BoxCollider>().size = new Vector3(4, 1, 4);
         ground.layer = step.layer = LayerMask.NameToLayer("Terrain");
+        // Scene parts and the game's data that Lua reaches only when handed them (see below): a light,
+        // a line, a particle system, an object made at run time, a mover; on the UI an input field
+        // and its echo, bound to the field's value; a skill with two performs and a jump.
+        Light light = new GameObject("Light").AddComponent<Light>();
+        LineRenderer lineRenderer = new GameObject("Line").AddComponent<LineRenderer>();
+        ParticleSystem particles = new GameObject("Particles").AddComponent<ParticleSystem>();
+        DynamicObj dynamicObj = new GameObject("Dynamic").AddComponent<DynamicObj>();
+        LinearMotor motor = new GameObject("Mover").AddComponent<LinearMotor>();
+        GameObject input = new GameObject("Input");
+        input.transform.SetParent(uiCamera.transform);
+        ECUIInput uiInput = input.AddComponent<ECUIInput>(), uiEcho = input.AddComponent<ECUIInput>();
+        PropertyBinding binding = input.AddComponent<PropertyBinding>();
+        binding.source = new PropertyReference(uiInput, "value");
+        binding.target = new PropertyReference(uiEcho, "value");
+        ECSubObjSkill skill = new ECSubObjSkill { ID = 101, PerformList = new List<ECPerform> { new ECPerform(), new ECPerform() } };
+        ECSkillMoveJumpInfo jumpInfo = new ECSkillMoveJumpInfo();
 
         // The start frame: ECGameInst starts the Lua state and the pad its canvas; then the pad is
-        // handed to Lua as global painter and the entry file runs, so it finds painter there.
+        // handed to Lua as global painter (the other objects likewise) and the entry file runs, so it
+        // finds them there.
         PlayerLoop.RunFrame(0f);
-        LuaStatic.addGameObject2Lua(wLua.L.L, painter, "PixelPainter");
-        LuaDLL.lua_setglobal(wLua.L.L, "painter");
-        LuaStatic.addGameObject2Lua(wLua.L.L, GameObject.Find("HostPlayer"), "GameObject");
-        LuaDLL.lua_setglobal(wLua.L.L, "host");
-        LuaStatic.addGameObject2Lua(wLua.L.L, mainCamera, "GameObject");
-        LuaDLL.lua_setglobal(wLua.L.L, "mainCamera");
-        LuaStatic.addGameObject2Lua(wLua.L.L, cdIcon, "GameObject");
-        LuaDLL.lua_setglobal(wLua.L.L, "cdIcon");
-        LuaStatic.addGameObject2Lua(wLua.L.L, cdTime, "GameObject");
-        LuaDLL.lua_setglobal(wLua.L.L, "cdTime");
+        SetGlobal("painter", painter, "PixelPainter");
+        SetGlobal("host", GameObject.Find("HostPlayer"), "GameObject");
+        SetGlobal("mainCamera", mainCamera, "GameObject");
+        SetGlobal("cdIcon", cdIcon, "GameObject");
+        SetGlobal("cdTime", cdTime, "GameObject");
+        SetGlobal("light", light, "Light");
+        SetGlobal("line", lineRenderer, "LineRenderer");
+        SetGlobal("particles", particles, "ParticleSystem");
+        SetGlobal("postCamera", mainCamera.GetComponent<MainPostCamera>(), "MainPostCamera");
+        SetGlobal("dynamicObj", dynamicObj, "DynamicObj");
+        SetGlobal("motor", motor, "LinearMotor");
+        SetGlobal("uiInput", uiInput, "ECUIInput");
+        SetGlobal("uiEcho", uiEcho, "ECUIInput");
+        SetGlobal("binding", binding, "PropertyBinding");
+        SetGlobal("skill", skill, "ECSubObjSkill");
+        SetGlobal("jumpInfo", jumpInfo, "ECSkillMoveJumpInfo");
         wLua.L.DoFile(args[0]);
 
         for (int i = 0; i < frames; i++)
@@ -85,6 +111,13 @@ static class Program
             PlayerLoop.RunFrame(1f / 30f);
         }
         return 0;
+    }
+
+    // Hands obj to Lua as global name, with the class that its wrapper registers.
+    static void SetGlobal(string name, object obj, string cls)
+    {
+        LuaStatic.addGameObject2Lua(wLua.L.L, obj, cls);
+        LuaDLL.lua_setglobal(wLua.L.L, name);
     }
 
     static void Feed(string[] words)
