@@ -81,6 +81,16 @@ static class Program
         binding.target = new PropertyReference(uiEcho, "value");
         ECSubObjSkill skill = new ECSubObjSkill { ID = 101, PerformList = new List<ECPerform> { new ECPerform(), new ECPerform() } };
         ECSkillMoveJumpInfo jumpInfo = new ECSkillMoveJumpInfo();
+        // The active terrain; a part with a skinned renderer and a skeleton (hip, spine under it,
+        // hand under that) whose bones the part is bound to by name.
+        new GameObject("Terrain").AddComponent<Terrain>();
+        GameObject skinned = new GameObject("Body");
+        skinned.AddComponent<SkinnedMeshRenderer>();
+        GameObject skeleton = new GameObject("Skeleton");
+        GameObject hip = new GameObject("hip"), spine = new GameObject("spine"), hand = new GameObject("hand");
+        hip.transform.SetParent(skeleton.transform);
+        spine.transform.SetParent(hip.transform);
+        hand.transform.SetParent(spine.transform);
 
         // The start frame: ECGameInst starts the Lua state and the pad its canvas; then the pad is
         // handed to Lua as global painter (the other objects likewise) and the entry file runs, so it
@@ -102,6 +112,8 @@ static class Program
         SetGlobal("binding", binding, "PropertyBinding");
         SetGlobal("skill", skill, "ECSubObjSkill");
         SetGlobal("jumpInfo", jumpInfo, "ECSkillMoveJumpInfo");
+        SetGlobal("skinned", skinned, "GameObject");
+        SetGlobal("skeleton", skeleton, "GameObject");
         wLua.L.DoFile(args[0]);
 
         for (int i = 0; i < frames; i++)
