@@ -8,7 +8,8 @@ using UnityEngine;
 /// <summary>
 /// Unity's part and no more: builds the objects the game's first scene holds, then runs the player
 /// loop for the frames asked. Usage: Example ENTRY.lua [frames]. Each line on standard input, if any,
-/// is one frame's device input: "touch Began|Moved|Ended x y", "key Escape down|up", or empty.
+/// is one frame's device input: "touch Began|Moved|Ended x y", "key Escape down|up", "axis NAME value"
+/// (the axis keeps it), "quit" (the quit button: ShowQuitTips.ShowQuitHint), or empty.
 /// </summary>
 static class Program
 {
@@ -138,5 +139,9 @@ static class Program
             Input.SetTouches(new Touch(Enum.Parse<TouchPhase>(words[1]), new Vector2(float.Parse(words[2]), float.Parse(words[3]))));
         else if (words.Length == 3 && words[0] == "key")
             Input.SetKey(Enum.Parse<KeyCode>(words[1]), words[2] == "down");
+        else if (words.Length == 3 && words[0] == "axis")
+            Input.SetAxis(words[1], float.Parse(words[2]));
+        else if (words.Length == 1 && words[0] == "quit")
+            GameObject.Find("QuitTips").GetComponent<ShowQuitTips>().ShowQuitHint();
     }
 }
