@@ -25,6 +25,7 @@ public class DotNetBindingTests : LuaTest
         Assert.Equal("5,0,513", Lua(@"local r = BinaryReader.CreateFromLuaString('\0\1\2\0\0')
             return r.length, r:ReadByte(), r:ReadInt16()"));
         Assert.Contains("traceback", LuaError("BinaryReader.Create(42)"));
+        Assert.Contains("traceback", LuaError("BinaryReader.Create(BinaryReader.CreateFromLuaString('x'))"));
     }
 
     [Fact]

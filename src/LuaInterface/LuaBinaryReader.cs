@@ -141,7 +141,7 @@ namespace LuaInterface
             IntPtr ubuf = LuaDLL.lua_touserdata(L, 1);
             GNET.Common.Octets obj = null;
             object o = null;
-            if (LuaBinaryReader.objs.TryGetValue(ubuf.ToInt64(), out o))
+            if (LuaBinaryReader.objs.TryGetValue(ubuf.ToInt64(), out o) && o is GNET.Common.Octets)
             {
                 obj = (GNET.Common.Octets)o;
             }
