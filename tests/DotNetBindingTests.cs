@@ -34,6 +34,11 @@ public class DotNetBindingTests : LuaTest
         Assert.Equal("AGFi,3,ab", Lua(@"local s = Convert.ToBase64String('\0ab')
             local arr = Convert.FromBase64String(s)
             return s, #Encoding.UTF8:GetString(arr), Encoding.UTF8:GetString(arr):sub(2)"));
+        // The characters land in the script's output table, at the given offset.
+        Assert.Equal("4,4,YWI=.YQ==", Lua(@"local e = Encoding.UTF8
+            local out = e:GetChars('.........')
+            local n, m = Convert.ToBase64CharArray('ab', 0, 2, out, 0), Convert.ToBase64CharArray_2('a', 0, 1, out, 5, 0)
+            return n, m, e:GetString(e:GetBytes_2(out))"));
     }
 
     [Fact]
@@ -75,10 +80,12 @@ public class DotNetBindingTests : LuaTest
     {
         string dir = TempDir();
         System.IO.File.WriteAllText(dir + "/b.txt", "hello");
-        Assert.Equal("true,b.txt,5,hello", Lua($@"local fi = FileInfo.FileInfo('{dir}/b.txt')
+        Assert.Equal("true,b.txt,5,2,.he.,llo", Lua($@"local fi = FileInfo.FileInfo('{dir}/b.txt')
             local sr = fi:OpenText()
+            local buf = Encoding.UTF8:GetChars('....')
+            local n = sr:Read_2(buf, 1, 2)
             local text = sr:ReadToEnd() sr:Close()
-            return fi.Exists, fi.Name, fi.Length, text"));
+            return fi.Exists, fi.Name, fi.Length, n, Encoding.UTF8:GetString(Encoding.UTF8:GetBytes_2(buf)), text"));
     }
 
     [Fact]

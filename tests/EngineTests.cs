@@ -82,6 +82,14 @@ public class EngineTests : LuaTest
             p:Pause() local paused = p.isPlaying
             p:Stop() p:Clear()
             return p.loop, p.maxParticles, playing, count == 2 and 3, paused, p.isStopped, p.particleCount, p:IsAlive()"));
+        // GetParticles fills the script's table with the live particles.
+        ps.SetParticles(new[] { new ParticleSystem.Particle { size = 3 } }, 1);
+        SetGlobal("blank", new ParticleSystem.Particle(), "Particle");
+        Assert.Equal("1,false", Lua("buf = {blank, blank} return p:GetParticles(buf), buf[1] == blank"));
+        LuaDLL.lua_getglobal(L, "buf");
+        LuaDLL.lua_rawgeti(L, -1, 1);
+        Assert.Equal(3f, ((ParticleSystem.Particle)Funcs.GetObj(L, -1)).size);
+        LuaDLL.lua_pop(L, 2);
     }
 
     [Fact]

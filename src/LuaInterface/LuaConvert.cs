@@ -114,8 +114,8 @@ namespace LuaInterface
             arg3 = LuaDLL.lua_tointeger(L,3);
             char[] arg4 = null;
             List<char> list1 = new List<char>();
-            // The output table is copied into a new C# array, so characters written by Convert do
-            // not reach the script's table; only the count written is returned.
+            // The output table is copied into a new C# array; the characters Convert writes there
+            // are copied back into the script's table, and the count written is returned.
             int count = LuaDLL.lua_objlen(L,4);
             for (int i = 0; i < count; i++)
             {
@@ -139,6 +139,7 @@ namespace LuaInterface
             // Returns the number of characters written. Every 3 input bytes give 4 characters, and
             // a partial group is padded to 4, so 5 bytes give 8.
             int ret = Convert.ToBase64CharArray(arg1,arg2,arg3,arg4,arg5);
+            Funcs.SetArray(L,4,arg4,arg5,ret);
             LuaDLL.lua_pushinteger(L,ret);
             return 1;
         }
@@ -191,6 +192,7 @@ namespace LuaInterface
             // Convert as the formatting option.
             arg6 = (Base64FormattingOptions)LuaDLL.lua_tointeger(L,6);
             int ret = Convert.ToBase64CharArray(arg1,arg2,arg3,arg4,arg5,arg6);
+            Funcs.SetArray(L,4,arg4,arg5,ret);
             LuaDLL.lua_pushinteger(L,ret);
             return 1;
         }

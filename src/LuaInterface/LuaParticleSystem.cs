@@ -602,9 +602,10 @@ public static int GetParticles(IntPtr L)
         arr0.Add(ui0);
     }
     arg0 = arr0.ToArray();
-    // The returned count, not the array, is handed back to Lua. The C# array is local, so the
-    // particles it receives are not copied back into the script table.
+    // The particles the C# array receives are copied back into the script table, and the count
+    // is returned.
     int o = obj.GetParticles(arg0);
+    Funcs.SetArray(L, 2, arg0, 0, o);
     LuaDLL.lua_pushinteger(L, o);
 return 1;
 }
@@ -630,8 +631,8 @@ public static int GetCollisionEvents(IntPtr L)
     }
     ParticleSystem.CollisionEvent[] arg1 = null;
     List<ParticleSystem.CollisionEvent> arr1 = new List<ParticleSystem.CollisionEvent>();
-    // The buffer size equals the script table's length. Its contents are only a buffer for the
-    // engine call, and the filled array is not returned to Lua, only the count.
+    // The buffer size equals the script table's length. The events the engine fills in are
+    // copied back into the script table, and the count is returned.
     int size1 = LuaDLL.lua_objlen(L, 3);
     for(int i = 0; i < size1; i ++)
     {
@@ -648,6 +649,7 @@ public static int GetCollisionEvents(IntPtr L)
     }
     arg1 = arr1.ToArray();
     int o = obj.GetCollisionEvents(arg0, arg1);
+    Funcs.SetArray(L, 3, arg1, 0, o);
     LuaDLL.lua_pushinteger(L, o);
 return 1;
 }

@@ -128,6 +128,21 @@ namespace LuaInterface
                 default: return null;
             }
         }
+
+        /// <summary>
+        /// Copies items[from .. from+count) back into the script's table at idx (an absolute index)
+        /// as entries from+1 on, each as its script object: what a .NET call wrote into an array
+        /// built from that table.
+        /// </summary>
+        public static void SetArray(IntPtr L, int idx, Array items, int from, int count)
+        {
+            for (int i = from; i < from + count; i++)
+            {
+                LuaDLL.lua_pushinteger(L, i + 1);
+                LuaStatic.addGameObject2Lua(L, items.GetValue(i));
+                LuaDLL.lua_settable(L, idx);
+            }
+        }
     }
 
     public struct LuaL_Reg

@@ -121,6 +121,7 @@ namespace LuaInterface
             count = LuaDLL.lua_tointeger(L, 4);
             int retVal;
             retVal = obj.Read(array, index, count);
+            Funcs.SetArray(L, 2, array, index, retVal);
             LuaDLL.lua_pushinteger(L, retVal);
             return 1;
         }

@@ -984,9 +984,10 @@ namespace LuaInterface
             int a6;
             a6 = LuaDLL.lua_tointeger(L, 6);
             // This decodes a2[a3 .. a3+a4) into the char array a5 starting at a6, and returns the
-            // count of chars written. The char array is a copy built from the Lua table, so the
-            // Lua table itself is not filled.
+            // count of chars written. The char array is a copy built from the Lua table, and the
+            // chars written are copied back into the Lua table.
             int r1 = obj.GetChars(a2,a3,a4,a5,a6);
+            Funcs.SetArray(L, 5, a5, a6, r1);
             LuaDLL.lua_pushinteger(L,r1);
             return 1;
         }
