@@ -457,7 +457,14 @@ public class PixelPainter : MonoBehaviour {
             }
         }
         //整理满足阈值的点
-        for (int ii = 0; ii <= pointFound; ii++) {
+        // The kept segments were found breadth-first; they are emitted in stroke order, by start.
+        int[] starts = new int[pointFound + 1], order = new int[pointFound + 1];
+        for (int k = 0; k <= pointFound; k++) {
+            starts[k] = notFoundPoints[k, 0];
+            order[k] = k;
+        }
+        Array.Sort(starts, order);
+        foreach (int ii in order) {
             int iC = notFoundPoints[ii, 0];
             if (iC >= 0 && iC < pointLoc.Count) {
                 result.Add(pointLoc[iC]);

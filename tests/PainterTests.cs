@@ -113,6 +113,12 @@ public class PainterTests : LuaTest
             end
             five(9) five(8)
             return strokes[1], strokes[2]"));
+        // Two splits, the second in the left half after the right half is kept: the kept
+        // segments still come in stroke order.
+        Assert.Equal("0 0 10 -10 10 -10 30 20 30 20 40 0", Lua(@"painter.YuZhi = 10
+            painter:DrawLine(0, 0, 0, 0) painter:DrawLine(0, 0, 10, -10) painter:DrawLine(10, -10, 20, 0)
+            painter:DrawLine(20, 0, 30, 20) painter:DrawLine(30, 20, 40, 0)
+            return strokes[3]"));
     }
 
     [Fact]
