@@ -952,8 +952,8 @@ public class CECGameCamCtrl
 		float fMax = MaxOffsetDist;
 		ECUtility.a_Clamp(ref fCamDist, fMin, fMax);
 		// Linear in clamped distance. Example: at the default 1..10 m and height 1.8, 5.5 m gives
-		// 1.53 + 0.81*0.5 = 1.935 m. If min equals max the division is by zero.
-		float fTargetHeight = _TargetHeiOff_Near + (_TargetHeiOff_Far - _TargetHeiOff_Near) * (fCamDist - fMin)/(fMax-fMin);
+		// 1.53 + 0.81*0.5 = 1.935 m. If min equals max the height is the near one.
+		float fTargetHeight = _TargetHeiOff_Near + (_TargetHeiOff_Far - _TargetHeiOff_Near) * (fMax > fMin ? (fCamDist - fMin)/(fMax-fMin) : 0);
 		return fTargetHeight;
 	}
 	
@@ -965,8 +965,8 @@ public class CECGameCamCtrl
 		float fMax = MaxOffsetDist;
 		ECUtility.a_Clamp(ref fCamDist, fMin, fMax);
 		// Pitch goes from 0 at the minimum distance to the follow pitch (-25) at the maximum.
-		// Example: 5.5 m out of 1..10 gives -12.5 degrees.
-		float fPitchDeg = GetMaxFollowPitchDeg() * (fCamDist - fMin)/(fMax-fMin);
+		// Example: 5.5 m out of 1..10 gives -12.5 degrees. If min equals max the pitch is 0.
+		float fPitchDeg = GetMaxFollowPitchDeg() * (fMax > fMin ? (fCamDist - fMin)/(fMax-fMin) : 0);
 		return fPitchDeg;
 	}
 	

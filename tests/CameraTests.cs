@@ -78,6 +78,10 @@ public class CameraTests : LuaTest
         Near(Dir(90, -30), cam.forward);
         Near(new Vector3(0, 1.53f + 0.81f * 5 / 9, 0) - 6 * Dir(90, -30), cam.position);
         Assert.Equal("5,10,-30,0", Lua("MainCamera.SetMinMaxDist(2, 5) MainCamera.SetCameraParam(20, 370, -30) return MainCamera.GetCameraParam()"));
+        // Equal limits fix the distance, and the look-at height is the near one.
+        Lua("MainCamera.SetMinMaxDist(4, 4) MainCamera.SetCameraParam(4, 0, 0)");
+        Frames(30);
+        Near(new Vector3(0, 1.53f, -4), cam.position);
     }
 
     [Fact]
