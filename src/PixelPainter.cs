@@ -286,8 +286,8 @@ public class PixelPainter : MonoBehaviour {
     // 修正范围
     void CorrectPosBoarderByPencilSize(ref Vector3 pos) {
         // 大纹理越界检测时，必须考虑到笔尖在边界外的情况
-        float image_temx = (image_width * 0.5f) / w_ratio - PencilSize;
-        float image_temy = (image_height * 0.5f) / h_ratio - PencilSize;
+        float image_temx = (image_width * 0.5f - PencilSize) / w_ratio;
+        float image_temy = (image_height * 0.5f - PencilSize) / h_ratio;
         pos.x = (pos.x < image_temx) ? pos.x : image_temx;
         pos.x = (pos.x > -image_temx) ? pos.x : -image_temx;
         pos.y = (pos.y < image_temy) ? pos.y : image_temy;
@@ -296,8 +296,8 @@ public class PixelPainter : MonoBehaviour {
 
     //判断是否在范围内
     bool IsInPosBoarderByPencilSize(Vector3 pos) {
-        float image_temx = (image_width * 0.5f) / w_ratio - PencilSize;
-        float image_temy = (image_height * 0.5f) / h_ratio - PencilSize;
+        float image_temx = (image_width * 0.5f - PencilSize) / w_ratio;
+        float image_temy = (image_height * 0.5f - PencilSize) / h_ratio;
         // The test uses strict comparison, so a point exactly on the limit counts as outside.
         if (pos.x < image_temx && pos.x > -image_temx && pos.y < image_temy && pos.y > -image_temy) {
             return true;

@@ -90,14 +90,14 @@ public class PainterTests : LuaTest
     {
         // Touches outside are never taken, so an end gets outside only when the pencil grows: the
         // move to 90 is taken while painting is stopped, then drawn with PencilSize 20, whose limit
-        // is 100 - 20 = 80 widget units, pixel 40.
+        // is (50 - 20) pixels = 60 widget units, pixel 30.
         Touch(TouchPhase.Began, 0, 0);
         Lua("painter:StopPaint()");
         Touch(TouchPhase.Moved, 90, 0);
         Lua("painter.PencilSize = 20 painter:BeginPaint()");
         PlayerLoop.RunFrame(1f / 30f);
         Touch(TouchPhase.Ended, 90, 0);
-        Assert.Equal("0 0 40 0", Lua("return strokes[1]"));
+        Assert.Equal("0 0 30 0", Lua("return strokes[1]"));
     }
 
     [Fact]

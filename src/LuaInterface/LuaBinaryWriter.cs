@@ -321,15 +321,16 @@ namespace LuaInterface
                 byte[] buffer = new byte[cn];
                 Marshal.Copy(content, buffer, 0, cn);
                 // BytesToUInt64 decides how the bytes map to a value; any exception it or Copy
-                // raises is only logged, so a bad argument writes nothing and the script keeps
-                // running.
+                // raises becomes a script error, so a bad argument never goes unnoticed with
+                // nothing written.
                 a.Write(LuaUInt64.BytesToUInt64(buffer));
 
                 return 0;
             }
             catch (Exception ex)
             {
-                UnityEngine.Debug.LogWarning("LuaBinaryWriter:WriteUInt64: Exception! " + ex.Message);
+                LuaStatic.traceback(L, "LuaBinaryWriter:WriteUInt64: Exception! " + ex.Message);
+                LuaDLL.lua_error(L);
             }
 
             return 0;
