@@ -8,7 +8,7 @@ public class GameUtilJoinTests : LuaTest
     [Fact]
     public void EveryRegisteredNameIsAFunctionInGameUtil()
     {
-        string source = File.ReadAllText(Path.Combine(SourceDir(), "src", "GameLuaInterface.2.cs"));
+        string source = File.ReadAllText(Path.Combine(SourceDir(), "src", "GameLuaInterface.Register.cs"));
         MatchCollection names = Regex.Matches(source, "new LuaL_Reg\\(\"(\\w+)\"");
         Assert.Equal(195, names.Count);
         foreach (Match m in names)
