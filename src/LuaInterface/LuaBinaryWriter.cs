@@ -24,7 +24,7 @@ namespace LuaInterface
             // Any script value other than nil or false counts as true, including the number 0.
             arg0 = LuaDLL.lua_toboolean(L, 2);
 
-            obj.Write((Boolean)arg0);
+            obj.Write(arg0);
             return 0;
         }
 
@@ -42,7 +42,7 @@ namespace LuaInterface
             // low eight bits, e.g. 300 becomes 44.
             arg0 = (Byte)LuaDLL.lua_tointeger(L, 2);
 
-            obj.Write((Byte)arg0);
+            obj.Write(arg0);
             return 0;
         }
 
@@ -58,7 +58,7 @@ namespace LuaInterface
             Double arg0 = 0;
             arg0 = (Double)LuaDLL.lua_tonumber(L, 2);
 
-            obj.Write((Double)arg0);
+            obj.Write(arg0);
             return 0;
         }
 
@@ -76,7 +76,7 @@ namespace LuaInterface
             // lose precision before being written.
             arg0 = (Single)LuaDLL.lua_tonumber(L, 2);
 
-            obj.Write((Single)arg0);
+            obj.Write(arg0);
             return 0;
         }
 
@@ -92,7 +92,7 @@ namespace LuaInterface
             Int32 arg0 = 0;
             arg0 = (Int32)LuaDLL.lua_tointeger(L, 2);
 
-            obj.Write((Int32)arg0);
+            obj.Write(arg0);
             return 0;
         }
 
@@ -109,7 +109,7 @@ namespace LuaInterface
             // The narrowing cast wraps out-of-range values, e.g. 200 becomes -56.
             arg0 = (SByte)LuaDLL.lua_tointeger(L, 2);
 
-            obj.Write((SByte)arg0);
+            obj.Write(arg0);
             return 0;
         }
 
@@ -125,7 +125,7 @@ namespace LuaInterface
             Int16 arg0 = 0;
             arg0 = (Int16)LuaDLL.lua_tointeger(L, 2);
 
-            obj.Write((Int16)arg0);
+            obj.Write(arg0);
             return 0;
         }
 
@@ -143,7 +143,7 @@ namespace LuaInterface
             // unsigned range survives; the cast drops any fractional part.
             arg0 = (UInt32)LuaDLL.lua_tonumber(L, 2);
 
-            obj.Write((UInt32)arg0);
+            obj.Write(arg0);
             return 0;
         }
 
@@ -159,7 +159,7 @@ namespace LuaInterface
             UInt16 arg0 = 0;
             arg0 = (UInt16)LuaDLL.lua_tonumber(L, 2);
 
-            obj.Write((UInt16)arg0);
+            obj.Write(arg0);
             return 0;
         }
 
@@ -263,15 +263,15 @@ namespace LuaInterface
         [MonoPInvokeCallback(typeof(LuaCSFunction))]
         static public int ToOctets(IntPtr L) {
 
-            IntPtr z_index1 = LuaDLL.lua_touserdata(L, 1);
+            IntPtr ubuf = LuaDLL.lua_touserdata(L, 1);
 
-            BinaryWriter a = null;
-            object o_a = null;
+            BinaryWriter writer = null;
+            object writerObj = null;
             // The userdata pointer is the key into the shared object table; anything not
             // registered there raises a script error with a traceback.
-            if (objs.TryGetValue(z_index1.ToInt64(), out o_a))
+            if (objs.TryGetValue(ubuf.ToInt64(), out writerObj))
             {
-                a = (BinaryWriter)o_a;
+                writer = (BinaryWriter)writerObj;
             }
             else {
                 LuaStatic.traceback(L, "Lua traceback:");
@@ -279,7 +279,7 @@ namespace LuaInterface
                 return 1;
             }
 
-            MemoryStream stream = (MemoryStream)a.BaseStream;
+            MemoryStream stream = (MemoryStream)writer.BaseStream;
             // GetBuffer returns the stream's whole internal array, which is usually larger than
             // the bytes written; only the first Length bytes are meaningful, so the length must be
             // taken from the stream and not from the array.
@@ -297,13 +297,13 @@ namespace LuaInterface
         [MonoPInvokeCallback(typeof(LuaCSFunction))]
         static public int WriteUInt64(IntPtr L) {
 
-            IntPtr z_index1 = LuaDLL.lua_touserdata(L, 1);
+            IntPtr ubuf = LuaDLL.lua_touserdata(L, 1);
 
-            BinaryWriter a = null;
-            object o_a = null;
-            if (objs.TryGetValue(z_index1.ToInt64(), out o_a))
+            BinaryWriter writer = null;
+            object writerObj = null;
+            if (objs.TryGetValue(ubuf.ToInt64(), out writerObj))
             {
-                a = (BinaryWriter)o_a;
+                writer = (BinaryWriter)writerObj;
             }
             else {
                 LuaStatic.traceback(L, "Lua traceback:");
@@ -311,19 +311,19 @@ namespace LuaInterface
                 return 1;
             }
 
-            int cn = 0;
+            int byteCount = 0;
             // The 64-bit value arrives as a script string holding raw bytes, since script numbers
-            // cannot hold every 64-bit integer; cn is the byte count of that string.
-            IntPtr content = LuaDLL.lua_tolstring(L, 2, out cn);
+            // cannot hold every 64-bit integer; byteCount is the byte count of that string.
+            IntPtr content = LuaDLL.lua_tolstring(L, 2, out byteCount);
 
             try
             {
-                byte[] buffer = new byte[cn];
-                Marshal.Copy(content, buffer, 0, cn);
+                byte[] buffer = new byte[byteCount];
+                Marshal.Copy(content, buffer, 0, byteCount);
                 // BytesToUInt64 decides how the bytes map to a value; any exception it or Copy
                 // raises becomes a script error, so a bad argument never goes unnoticed with
                 // nothing written.
-                a.Write(LuaUInt64.BytesToUInt64(buffer));
+                writer.Write(LuaUInt64.BytesToUInt64(buffer));
 
                 return 0;
             }
@@ -344,13 +344,13 @@ namespace LuaInterface
         }
         [MonoPInvokeCallback(typeof(LuaCSFunction))]
         static public int WriteBytes(IntPtr L) {
-            IntPtr z_index1 = LuaDLL.lua_touserdata(L, 1);
+            IntPtr ubuf = LuaDLL.lua_touserdata(L, 1);
 
-            BinaryWriter a = null;
-            object o_a = null;
-            if (objs.TryGetValue(z_index1.ToInt64(), out o_a))
+            BinaryWriter writer = null;
+            object writerObj = null;
+            if (objs.TryGetValue(ubuf.ToInt64(), out writerObj))
             {
-                a = (BinaryWriter)o_a;
+                writer = (BinaryWriter)writerObj;
             }
             else {
                 LuaStatic.traceback(L, "Lua traceback:");
@@ -358,14 +358,14 @@ namespace LuaInterface
                 return 1;
             }
 
-            int cn = 0;
-            IntPtr content = LuaDLL.lua_tolstring(L, 2, out cn);
+            int byteCount = 0;
+            IntPtr content = LuaDLL.lua_tolstring(L, 2, out byteCount);
 
             try
             {
-                byte[] buffer = new byte[cn];
-                Marshal.Copy(content, buffer, 0, cn);
-                a.Write(buffer);
+                byte[] buffer = new byte[byteCount];
+                Marshal.Copy(content, buffer, 0, byteCount);
+                writer.Write(buffer);
                 return 0;
             }
             catch (Exception ex)
@@ -377,13 +377,13 @@ namespace LuaInterface
         }
         [MonoPInvokeCallback(typeof(LuaCSFunction))]
         static public int WriteOctets(IntPtr L) {
-            IntPtr z_index1 = LuaDLL.lua_touserdata(L, 1);
+            IntPtr ubuf = LuaDLL.lua_touserdata(L, 1);
 
-            BinaryWriter a = null;
-            object o_a = null;
-            if (objs.TryGetValue(z_index1.ToInt64(), out o_a))
+            BinaryWriter writer = null;
+            object writerObj = null;
+            if (objs.TryGetValue(ubuf.ToInt64(), out writerObj))
             {
-                a = (BinaryWriter)o_a;
+                writer = (BinaryWriter)writerObj;
             }
             else {
                 LuaStatic.traceback(L, "Lua traceback:");
@@ -391,14 +391,14 @@ namespace LuaInterface
                 return 1;
             }
 
-            Octets b = null;
-            IntPtr z_index2 = LuaDLL.lua_touserdata(L, 2);
-            object o_a2 = null;
+            Octets octets = null;
+            IntPtr octetsUbuf = LuaDLL.lua_touserdata(L, 2);
+            object octetsObj = null;
             // Both the writer and the Octets must already be registered objects; either one
             // missing stops the call with a script error.
-            if (objs.TryGetValue(z_index2.ToInt64(), out o_a2))
+            if (objs.TryGetValue(octetsUbuf.ToInt64(), out octetsObj))
             {
-                b = (Octets)o_a2;
+                octets = (Octets)octetsObj;
             }
             else {
                 LuaStatic.traceback(L, "Lua traceback:");
@@ -410,7 +410,7 @@ namespace LuaInterface
             {
                 // Only the first size() bytes of the Octets buffer are copied, since its backing
                 // array can be larger than its content.
-                a.Write(b.buffer(), 0, b.size());
+                writer.Write(octets.buffer(), 0, octets.size());
                 return 0;
             }
             catch (Exception ex)

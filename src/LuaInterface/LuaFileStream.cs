@@ -2,7 +2,6 @@ using System;
 // for FileStream FileInfo
 using System.IO;
 using System.Runtime.CompilerServices;
-using System.Reflection;
 using LuaInterface;
 using MonoPInvokeCallbackAttribute = AOT.MonoPInvokeCallbackAttribute;
 
@@ -240,7 +239,7 @@ public class LuaFileStream
             state=null;
         }
         var r=o.BeginRead(array,offset,numBytes,callback,state);
-        String resulttype=((MemberInfo)r.GetType()).Name;
+        String resulttype=r.GetType().Name;
         // An optional string in slot 7 overrides the type name under which the IAsyncResult is
         // bound, for scripts that need a particular metatable.
         if(LuaDLL.lua_isstring(L,7))
@@ -308,7 +307,7 @@ public class LuaFileStream
             state=null;
         }
         var r=o.BeginWrite(array,offset,numBytes,callback,state);
-        String resulttype=((MemberInfo)r.GetType()).Name;
+        String resulttype=r.GetType().Name;
         // Slot 7 optionally overrides the bound type name, as in BeginRead.
         if(LuaDLL.lua_isstring(L,7))
         {
