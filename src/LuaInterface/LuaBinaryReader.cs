@@ -236,8 +236,8 @@ namespace LuaInterface
                     LuaDLL.lua_error(L);
                     return 1;
                 }
-                Byte flag = obj.ReadByte();
-                LuaDLL.lua_pushinteger(L, flag);
+                Byte value = obj.ReadByte();
+                LuaDLL.lua_pushinteger(L, value);
                 return 1;
             }
             catch (OutOfMemoryException ee)
@@ -269,8 +269,8 @@ namespace LuaInterface
                     LuaDLL.lua_error(L);
                     return 1;
                 }
-                double nums = obj.ReadDouble();
-                LuaDLL.lua_pushnumber(L, nums);
+                double value = obj.ReadDouble();
+                LuaDLL.lua_pushnumber(L, value);
                 return 1;
             }
             catch (OutOfMemoryException ee)
@@ -302,8 +302,8 @@ namespace LuaInterface
                     LuaDLL.lua_error(L);
                     return 1;
                 }
-                Int16 flag = obj.ReadInt16();
-                LuaDLL.lua_pushinteger(L, flag);
+                Int16 value = obj.ReadInt16();
+                LuaDLL.lua_pushinteger(L, value);
                 return 1;
             }
             catch (OutOfMemoryException ee)
@@ -338,8 +338,8 @@ namespace LuaInterface
                 // BinaryReader reads little-endian. For example, bytes 01 00 00 00 give 1. Fewer
                 // than 4 remaining bytes throw EndOfStreamException, which surfaces as a script
                 // error.
-                Int32 flag = obj.ReadInt32();
-                LuaDLL.lua_pushinteger(L, flag);
+                Int32 value = obj.ReadInt32();
+                LuaDLL.lua_pushinteger(L, value);
                 return 1;
             }
             catch (OutOfMemoryException ee)
@@ -371,8 +371,8 @@ namespace LuaInterface
                     LuaDLL.lua_error(L);
                     return 1;
                 }
-                SByte flag = obj.ReadSByte();
-                LuaDLL.lua_pushinteger(L, flag);
+                SByte value = obj.ReadSByte();
+                LuaDLL.lua_pushinteger(L, value);
                 return 1;
             }
             catch (OutOfMemoryException ee)
@@ -406,8 +406,8 @@ namespace LuaInterface
                 }
                 // The float is widened to double on the push, so 0.1f reaches the script as
                 // 0.100000001490116.
-                Single flag = obj.ReadSingle();
-                LuaDLL.lua_pushnumber(L, flag);
+                Single value = obj.ReadSingle();
+                LuaDLL.lua_pushnumber(L, value);
                 return 1;
             }
             catch (OutOfMemoryException ee)
@@ -439,10 +439,10 @@ namespace LuaInterface
                     LuaDLL.lua_error(L);
                     return 1;
                 }
-                UInt16 flag = obj.ReadUInt16();
+                UInt16 value = obj.ReadUInt16();
                 // This pushes a number rather than an integer. Every UInt16 and UInt32 value, up
                 // to 4294967295, is exact as a double.
-                LuaDLL.lua_pushnumber(L, flag);
+                LuaDLL.lua_pushnumber(L, value);
                 return 1;
             }
             catch (OutOfMemoryException ee)
@@ -474,8 +474,8 @@ namespace LuaInterface
                     LuaDLL.lua_error(L);
                     return 1;
                 }
-                UInt32 flag = obj.ReadUInt32();
-                LuaDLL.lua_pushnumber(L, flag);
+                UInt32 value = obj.ReadUInt32();
+                LuaDLL.lua_pushnumber(L, value);
                 return 1;
             }
             catch (OutOfMemoryException ee)

@@ -104,7 +104,7 @@ namespace LuaInterface
                 LuaDLL.lua_gettable(L, 2);
                 // Nil holes in the table become '\0', which keeps every later char at its
                 // position.
-                if (LuaDLL.lua_isnoneornil(L,-1) == false)
+                if (!LuaDLL.lua_isnoneornil(L,-1))
                     tempArrayRet = (System.Char)Funcs.GetObj(L, -1);
                 else
                     tempArrayRet = '\0';
@@ -146,14 +146,14 @@ namespace LuaInterface
         [MonoPInvokeCallbackAttribute(typeof(LuaCSFunction))]
         public static int StreamReader(IntPtr L)
         {
-            System.IO.Stream path = null;
+            System.IO.Stream stream = null;
             // Nil or a missing argument leaves the stream null, and the StreamReader constructor
             // rejects that with ArgumentNullException.
             if (!LuaDLL.lua_isnoneornil(L, 1))
-                path = (System.IO.Stream)Funcs.GetObj(L, 1);
+                stream = (System.IO.Stream)Funcs.GetObj(L, 1);
             else
-                path = null;
-            System.IO.StreamReader retVar = new System.IO.StreamReader(path);
+                stream = null;
+            System.IO.StreamReader retVar = new System.IO.StreamReader(stream);
             LuaStatic.addGameObject2Lua(L, retVar, "StreamReader");
             return 1;
         }
@@ -222,7 +222,7 @@ namespace LuaInterface
             LuaDLL.lua_newtable(L);
             LuaDLL.lua_getglobal(L, "createcstable");
             // Each push at -4 reaches one slot deeper as the stack grows. The call is
-            // createcstable(method table, new type table, the empty table from line 189).
+            // createcstable(method table, new type table, the empty table just created).
             LuaDLL.lua_pushvalue(L, -4);
             LuaDLL.lua_pushvalue(L, -4);
             LuaDLL.lua_pushvalue(L, -4);

@@ -83,7 +83,7 @@ namespace LuaInterface
                 LuaDLL.lua_pushinteger(L, refIndex + 1);
                 LuaDLL.lua_gettable(L, 2);
                 // Nil entries become '\0', so positions in the array match the Lua keys minus one.
-                if (LuaDLL.lua_isnoneornil(L,-1) == false)
+                if (!LuaDLL.lua_isnoneornil(L,-1))
                     tempArrayRet = (System.Char)Funcs.GetObj(L, -1);
                 else
                     tempArrayRet = '\0';
@@ -128,7 +128,7 @@ namespace LuaInterface
                 tempArrayRet = '\0';
                 LuaDLL.lua_pushinteger(L, refIndex + 1);
                 LuaDLL.lua_gettable(L, -2);
-                if (LuaDLL.lua_isnoneornil(L,-1) == false)
+                if (!LuaDLL.lua_isnoneornil(L,-1))
                     tempArrayRet = (System.Char)Funcs.GetObj(L, -1);
                 else
                     tempArrayRet = '\0';
@@ -161,14 +161,14 @@ namespace LuaInterface
         [MonoPInvokeCallbackAttribute(typeof(LuaCSFunction))]
         public static int StreamWriter(IntPtr L)
         {
-            System.IO.Stream path = null;
+            System.IO.Stream stream = null;
             // A nil stream leaves the argument null, which the StreamWriter constructor rejects
             // with ArgumentNullException.
             if (!LuaDLL.lua_isnoneornil(L, 1))
-                path = (System.IO.Stream)Funcs.GetObj(L, 1);
+                stream = (System.IO.Stream)Funcs.GetObj(L, 1);
             else
-                path = null;
-            System.IO.StreamWriter retVar = new System.IO.StreamWriter(path);
+                stream = null;
+            System.IO.StreamWriter retVar = new System.IO.StreamWriter(stream);
             LuaStatic.addGameObject2Lua(L, retVar, "StreamWriter");
             return 1;
         }
