@@ -176,7 +176,7 @@ public partial class GameLuaInterface
 
         // The start time is taken after the statistics bookkeeping, so only the decoding and the
         // Lua call are timed. The elapsed milliseconds are added to proto_times below.
-        System.DateTime last = System.DateTime.Now;
+        System.DateTime startTime = System.DateTime.Now;
 
         // Types in the filter list skip the specialised decoders and go to the generic Lua
         // handler, even when a dedicated branch exists below.
@@ -325,7 +325,7 @@ public partial class GameLuaInterface
             CreateCacheTable(L, "ct86_target_ids");
             int tb_target_ids = lDLL.lua_gettop(L);
             //目标数组
-            if ((extraFlag & 0x1) != 0)
+            if ((extraFlag & (int)PERFORM_FLAGS.PERFORM_FLAGS_TARGET_LIST) != 0)
             {
                 byte byTargetCount = br.ReadByte();
                 lDLL.lua_pushnumber(L, byTargetCount);
@@ -351,7 +351,7 @@ public partial class GameLuaInterface
             //自己位置
             bool bSelfPos = false;
             float nSelfX = 0, nSelfY = 0, nSelfZ = 0;
-            if ((extraFlag & 0x2) != 0)
+            if ((extraFlag & (int)PERFORM_FLAGS.PERFORM_FLAGS_MOVE) != 0)
             {
                 bSelfPos = true;
                 nSelfX = br.ReadSingle();
@@ -373,7 +373,7 @@ public partial class GameLuaInterface
             //技能方向
             bool bSelfDir = false;
             ushort nSelfDir = 0;
-            if ((extraFlag & 0x4) != 0)
+            if ((extraFlag & (int)PERFORM_FLAGS.PERFORM_FLAGS_DIR) != 0)
             {
                 bSelfDir = true;
                 nSelfDir = br.ReadUInt16();
@@ -385,12 +385,12 @@ public partial class GameLuaInterface
 
 
             //持续移动标志
-            bool bIsPersistMove = (extraFlag & 8) != 0;
+            bool bIsPersistMove = (extraFlag & (int)PERFORM_FLAGS.PERFORM_FLAGS_PERSIST_MOVE) != 0;
             lDLL.lua_pushboolean(L, bIsPersistMove);
             lDLL.lua_setfield(L, tb_GeneratePerformNotify, "persist_move");
 
             //服务器能确定实际释放时间
-            bool bIsHasPerformTime = (extraFlag & 32) != 0;
+            bool bIsHasPerformTime = (extraFlag & (int)PERFORM_FLAGS.PERFORM_FLAGS_TIME_CHANGED) != 0;
             if (bIsHasPerformTime)
             {
                 ushort perform_time = br.ReadUInt16();
@@ -402,7 +402,7 @@ public partial class GameLuaInterface
             bool bHasFirstPerformPos = false;
 			int  nPerformTargetId = 0;
 
-            if (((extraFlag & 64) != 0))
+            if ((extraFlag & (int)PERFORM_FLAGS.PERFORM_FLAGS_1ST_PERFORM) != 0)
             {
                 bHasFirstPerformPos = true;             
                 nPerformTargetId = br.ReadInt32();
@@ -490,9 +490,8 @@ public partial class GameLuaInterface
             lDLL.lua_setfield(L,tb_GenerateBeAttackedNotify,"has_pos");
 
             bool bHasDir = false;
-            // The direction is present when the target was moved or turned. Bit 524288 is the same
-            // bit already tested for bBeTurn.
-            if(bBeMoved || bBeTurn || ((flags & 524288u) != 0) ){
+            // The direction is present when the target was moved or turned.
+            if(bBeMoved || bBeTurn){
                 bHasDir = true;
                 var dir = br.ReadUInt16();
                 lDLL.lua_pushnumber(L,dir);
@@ -603,7 +602,7 @@ public partial class GameLuaInterface
         if (m_bProtoStaticEnable)
         {
             System.DateTime now = System.DateTime.Now;
-            proto_times[prtc_type] += (now - last).TotalMilliseconds;
+            proto_times[prtc_type] += (now - startTime).TotalMilliseconds;
         }
 
         return 0;
@@ -817,8 +816,7 @@ public partial class GameLuaInterface
             return 1;
         }
 
-		nint ptr = default(nint);
-		ptr = lDLL.lua_touserdata(L, 1);
+		nint ptr = lDLL.lua_touserdata(L, 1);
 		
 		UnityEngine.GameObject go = null;
 		object obj = null;
@@ -849,8 +847,7 @@ public partial class GameLuaInterface
 		// Fractional values are truncated toward zero when cast to int.
 		int effectStyle = (int)lDLL.lua_tonumber(L, 4);
 		float fontSize = (float)lDLL.lua_tonumber(L, 5);
-		UnityEngine.Vector3 destPos = default(UnityEngine.Vector3);
-		destPos = lStat.ReadVector3FromLua(L, 6);
+		UnityEngine.Vector3 destPos = lStat.ReadVector3FromLua(L, 6);
 		float duration = (float)lDLL.lua_tonumber(L, 7);
 		bool isScroll = lDLL.lua_toboolean(L, 8);
 
