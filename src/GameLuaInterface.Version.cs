@@ -168,7 +168,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int IsPushNotificationEnabled(IntPtr L)
 	{
-		lDLL.lua_pushboolean(L, NotificationServices.enabledNotificationTypes != RemoteNotificationType.None);
+		lDLL.lua_pushboolean(L, NotificationServices.enabledRemoteNotificationTypes != RemoteNotificationType.None);
 		return 1;
 	}
 

@@ -398,7 +398,7 @@ public class GameUtilStatTests : LuaTest
         try
         {
             SystemInfo.batteryLevel = 0.5f;
-            NotificationServices.enabledNotificationTypes = RemoteNotificationType.Alert;
+            NotificationServices.enabledRemoteNotificationTypes = RemoteNotificationType.Alert;
             Application.internetReachability = NetworkReachability.NotReachable;
             AppStore.NeedUpdate = true;
             Assert.Equal("0.5,true,true,true,false", Lua(answers));
@@ -406,7 +406,7 @@ public class GameUtilStatTests : LuaTest
         finally
         {
             SystemInfo.batteryLevel = -1f;
-            NotificationServices.enabledNotificationTypes = RemoteNotificationType.None;
+            NotificationServices.enabledRemoteNotificationTypes = RemoteNotificationType.None;
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
 

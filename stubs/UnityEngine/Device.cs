@@ -24,7 +24,7 @@ namespace UnityEngine
 
     public static class NotificationServices
     {
-        public static RemoteNotificationType enabledNotificationTypes { get; set; }
+        public static RemoteNotificationType enabledRemoteNotificationTypes { get; set; }
     }
 
     public class TouchScreenKeyboard
