@@ -600,10 +600,10 @@ public class LuaIGCloudVoice
 			return 1;
 		}
 		
-		bool bFormat = false;
-		bFormat = LuaDLL.lua_toboolean(L, 2);
+		bool fadeOut = false;
+		fadeOut = LuaDLL.lua_toboolean(L, 2);
 		
-		int ret = objSelf.GetMicLevel(bFormat);
+		int ret = objSelf.GetMicLevel(fadeOut);
 		LuaDLL.lua_pushinteger(L, ret);
 		
 		return 1;

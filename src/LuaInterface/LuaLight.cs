@@ -275,12 +275,12 @@ namespace LuaInterface
             // userdata still maps to a live Light.
             IntPtr ptr = LuaDLL.lua_touserdata(L, 1);
             Light item = null;
-            object obj3 = null;
-            if (objs.TryGetValue(ptr.ToInt64(), out obj3))
+            object o = null;
+            if (objs.TryGetValue(ptr.ToInt64(), out o))
             {
                 // Unity's == treats a destroyed Light as null, so a stale entry also reports true.
                 // The entry must be a Light, or the cast throws.
-                item = (Light) obj3;
+                item = (Light) o;
                 LuaDLL.lua_pushboolean(L, item == null);
                 return 1;
             }

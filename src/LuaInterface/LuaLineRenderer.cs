@@ -70,27 +70,27 @@ namespace LuaInterface
                 LuaDLL.lua_error(L);
                 return 1;
             }
-            Color clear = Color.clear;
+            Color startColor = Color.clear;
             // nil or a missing colour becomes the all-zero Color, the same value as Color.clear.
             // Any other value must be a Color, or the cast throws.
             if (!LuaDLL.lua_isnoneornil(L, 2))
             {
-                clear = (Color) Funcs.GetObj(L, 2);
+                startColor = (Color) Funcs.GetObj(L, 2);
             }
             else
             {
-                clear = new Color();
+                startColor = new Color();
             }
-            Color color2 = Color.clear;
+            Color endColor = Color.clear;
             if (!LuaDLL.lua_isnoneornil(L, 3))
             {
-                color2 = (Color) Funcs.GetObj(L, 3);
+                endColor = (Color) Funcs.GetObj(L, 3);
             }
             else
             {
-                color2 = new Color();
+                endColor = new Color();
             }
-            obj.SetColors(clear, color2);
+            obj.SetColors(startColor, endColor);
             return 0;
         }
 
@@ -137,10 +137,10 @@ namespace LuaInterface
         {
             IntPtr ptr = LuaDLL.lua_touserdata(L, 1);
             LineRenderer item = null;
-            object obj3 = null;
-            if (objs.TryGetValue(ptr.ToInt64(), out obj3))
+            object o = null;
+            if (objs.TryGetValue(ptr.ToInt64(), out o))
             {
-                item = (LineRenderer) obj3;
+                item = (LineRenderer) o;
                 LuaDLL.lua_pushboolean(L, item == null);
                 return 1;
             }

@@ -16,12 +16,12 @@ namespace LuaInterface
         {
             IntPtr ptr = LuaDLL.lua_touserdata(L, 1);
             LinearMotor item = null;
-            object obj3 = null;
-            if (objs.TryGetValue(ptr.ToInt64(), out obj3))
+            object o = null;
+            if (objs.TryGetValue(ptr.ToInt64(), out o))
             {
                 // The entry for this address must be a LinearMotor, or the cast throws. True is
                 // pushed when the stored entry is null or no entry exists.
-                item = (LinearMotor) obj3;
+                item = (LinearMotor) o;
                 LuaDLL.lua_pushboolean(L, item == null);
                 return 1;
             }

@@ -11,28 +11,28 @@ public class LuaMainPostCamera {
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
   public static int get_postShader(IntPtr L)
   {
-    MainPostCamera t1;
+    MainPostCamera obj;
     // A missing object, or one that is not a MainPostCamera, raises a Lua error "nullobj call"
     // instead of a C# exception.
-    t1=Funcs.GetObj(L,1) as MainPostCamera;;
-    if(t1==null)
+    obj=Funcs.GetObj(L,1) as MainPostCamera;
+    if(obj==null)
     {
         LuaStatic.traceback(L,"nullobj call");
         LuaDLL.lua_error(L);
         return 1;
     }
-    if(t1.postShader==null)
+    if(obj.postShader==null)
         LuaStatic.addGameObject2Lua(L,null,string.Empty);
     else
-        LuaStatic.addGameObject2Lua(L,t1.postShader,"Shader");
+        LuaStatic.addGameObject2Lua(L,obj.postShader,"Shader");
     return 1;
   }
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
   public static int set_postShader(IntPtr L)
   {
-    MainPostCamera t2;
-    t2=Funcs.GetObj(L,1) as MainPostCamera;;
-    if(t2==null)
+    MainPostCamera obj;
+    obj=Funcs.GetObj(L,1) as MainPostCamera;
+    if(obj==null)
     {
         LuaStatic.traceback(L,"nullobj call");
         LuaDLL.lua_error(L);
@@ -40,100 +40,100 @@ public class LuaMainPostCamera {
     }
     // Nil clears the shader. Any other value must be a Shader, or the cast throws.
     if(!LuaDLL.lua_isnoneornil(L,2))
-      t2.postShader=(UnityEngine.Shader)Funcs.GetObj(L,2);
+      obj.postShader=(UnityEngine.Shader)Funcs.GetObj(L,2);
     else
-      t2.postShader=null;
+      obj.postShader=null;
     return 0;
   }
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
   public static int get_PostCullMask(IntPtr L)
   {
-    MainPostCamera t3;
-    t3=Funcs.GetObj(L,1) as MainPostCamera;;
-    if(t3==null)
+    MainPostCamera obj;
+    obj=Funcs.GetObj(L,1) as MainPostCamera;
+    if(obj==null)
     {
         LuaStatic.traceback(L,"nullobj call");
         LuaDLL.lua_error(L);
         return 1;
     }
-    LuaDLL.lua_pushinteger(L,t3.PostCullMask);
+    LuaDLL.lua_pushinteger(L,obj.PostCullMask);
     return 1;
   }
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
   public static int set_PostCullMask(IntPtr L)
   {
-    MainPostCamera t4;
-    t4=Funcs.GetObj(L,1) as MainPostCamera;;
-    if(t4==null)
+    MainPostCamera obj;
+    obj=Funcs.GetObj(L,1) as MainPostCamera;
+    if(obj==null)
     {
         LuaStatic.traceback(L,"nullobj call");
         LuaDLL.lua_error(L);
         return 1;
     }
     // The mask is truncated to int. A non-number value gives 0, which culls every layer.
-    t4.PostCullMask=(int)LuaDLL.lua_tointeger(L,2);
+    obj.PostCullMask=(int)LuaDLL.lua_tointeger(L,2);
     return 0;
   }
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
   public static int get_CullMask(IntPtr L)
   {
-    MainPostCamera t5;
-    t5=Funcs.GetObj(L,1) as MainPostCamera;;
-    if(t5==null)
+    MainPostCamera obj;
+    obj=Funcs.GetObj(L,1) as MainPostCamera;
+    if(obj==null)
     {
         LuaStatic.traceback(L,"nullobj call");
         LuaDLL.lua_error(L);
         return 1;
     }
-    LuaDLL.lua_pushinteger(L,t5.CullMask);
+    LuaDLL.lua_pushinteger(L,obj.CullMask);
     return 1;
   }
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
   public static int set_CullMask(IntPtr L)
   {
-    MainPostCamera t6;
-    t6=Funcs.GetObj(L,1) as MainPostCamera;;
-    if(t6==null)
+    MainPostCamera obj;
+    obj=Funcs.GetObj(L,1) as MainPostCamera;
+    if(obj==null)
     {
         LuaStatic.traceback(L,"nullobj call");
         LuaDLL.lua_error(L);
         return 1;
     }
-    t6.CullMask=(int)LuaDLL.lua_tointeger(L,2);
+    obj.CullMask=(int)LuaDLL.lua_tointeger(L,2);
     return 0;
   }
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
   public static int get_postCam(IntPtr L)
   {
-    MainPostCamera t7;
-    t7=Funcs.GetObj(L,1) as MainPostCamera;;
-    if(t7==null)
+    MainPostCamera obj;
+    obj=Funcs.GetObj(L,1) as MainPostCamera;
+    if(obj==null)
     {
         LuaStatic.traceback(L,"nullobj call");
         LuaDLL.lua_error(L);
         return 1;
     }
-    if(t7.postCam==null)
+    if(obj.postCam==null)
         LuaStatic.addGameObject2Lua(L,null,string.Empty);
     else
-        LuaStatic.addGameObject2Lua(L,t7.postCam,"Camera");
+        LuaStatic.addGameObject2Lua(L,obj.postCam,"Camera");
     return 1;
   }
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
   public static int set_postCam(IntPtr L)
   {
-    MainPostCamera t8;
-    t8=Funcs.GetObj(L,1) as MainPostCamera;;
-    if(t8==null)
+    MainPostCamera obj;
+    obj=Funcs.GetObj(L,1) as MainPostCamera;
+    if(obj==null)
     {
         LuaStatic.traceback(L,"nullobj call");
         LuaDLL.lua_error(L);
         return 1;
     }
     if(!LuaDLL.lua_isnoneornil(L,2))
-      t8.postCam=(UnityEngine.Camera)Funcs.GetObj(L,2);
+      obj.postCam=(UnityEngine.Camera)Funcs.GetObj(L,2);
     else
-      t8.postCam=null;
+      obj.postCam=null;
     return 0;
   }
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
@@ -141,15 +141,15 @@ public class LuaMainPostCamera {
   {
     // The userdata address is the key into the shared objs table. An unregistered handle reports
     // nil as true.
-    IntPtr t9=LuaDLL.lua_touserdata(L,1);
-    MainPostCamera t10=null;
-    object t11=null;
-    if(objs.TryGetValue(t9.ToInt64(),out t11))
+    IntPtr ptr=LuaDLL.lua_touserdata(L,1);
+    MainPostCamera obj=null;
+    object o=null;
+    if(objs.TryGetValue(ptr.ToInt64(),out o))
     {
-       t10=(MainPostCamera)t11;
+       obj=(MainPostCamera)o;
        // Reports true when the registered entry holds null as well as when it is absent, so Lua
        // can test both the same way.
-       LuaDLL.lua_pushboolean(L,t10==null);
+       LuaDLL.lua_pushboolean(L,obj==null);
     }
     else
         LuaDLL.lua_pushboolean(L,true);
