@@ -231,26 +231,10 @@ public class LuaMainCamera {
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
   public static int SetParamByPosAndDir(IntPtr L)
   {
-    // Each of the three vectors is read from its own stack slot, 1 to 3. The repeated default
-    // assignments have no effect on the values passed.
-    UnityEngine.Vector3 p1,p2,p3,v0,v1,v2;
-    v0=default(UnityEngine.Vector3);
-    p1=v0;
-    v0=default(UnityEngine.Vector3);
-    v0=LuaStatic.ReadVector3FromLua(L,1);
-    p1=v0;
-    v1=default(UnityEngine.Vector3);
-    p2=v1;
-    v2=default(UnityEngine.Vector3);
-    v2=default(UnityEngine.Vector3);
-    v2=LuaStatic.ReadVector3FromLua(L,2);
-    p2=v2;
-    UnityEngine.Vector3 v3=default(UnityEngine.Vector3);
-    p3=v3;
-    UnityEngine.Vector3 v4=default(UnityEngine.Vector3);
-    v4=default(UnityEngine.Vector3);
-    v4=LuaStatic.ReadVector3FromLua(L,3);
-    p3=v4;
+    // Each of the three vectors is read from its own stack slot, 1 to 3.
+    UnityEngine.Vector3 p1=LuaStatic.ReadVector3FromLua(L,1);
+    UnityEngine.Vector3 p2=LuaStatic.ReadVector3FromLua(L,2);
+    UnityEngine.Vector3 p3=LuaStatic.ReadVector3FromLua(L,3);
     MainCamera.SetParamByPosAndDir(p1,p2,p3);
     return 0;
   }
@@ -278,13 +262,7 @@ public class LuaMainCamera {
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
   public static int SetDestPos(IntPtr L)
   {
-    UnityEngine.Vector3 p1,v0,v1;
-    v0=default(UnityEngine.Vector3);
-    p1=v0;
-    v1=default(UnityEngine.Vector3);
-    v1=default(UnityEngine.Vector3);
-    v1=LuaStatic.ReadVector3FromLua(L,1);
-    p1=v1;
+    UnityEngine.Vector3 p1=LuaStatic.ReadVector3FromLua(L,1);
     float p2=(0);
     p2=(float)LuaDLL.lua_tonumber(L,2);
     bool p3=(false);

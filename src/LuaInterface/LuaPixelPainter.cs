@@ -66,7 +66,7 @@ namespace LuaInterface
             { LuaStatic.traceback(L, "nullobj call"); LuaDLL.lua_error(L); return 1; }
             // Lua truthiness applies: only nil and false give false, so 0 or an empty string turns
             // the painter on.
-            obj.isActive = (bool)(LuaDLL.lua_toboolean(L, 2));
+            obj.isActive = LuaDLL.lua_toboolean(L, 2);
             return 0;
         }
 
@@ -256,17 +256,17 @@ namespace LuaInterface
             PixelPainter obj = Funcs.GetObj(L, 1) as PixelPainter;
             if (obj == null)
             { LuaStatic.traceback(L, "nullobj call"); LuaDLL.lua_error(L); return 1; }
-            // Arguments are taken positionally as left, bottom, right, up from slots 2 to 5. A
+            // Arguments are taken positionally as x1, y1, x2, y2 from slots 2 to 5. A
             // missing one reads as 0, so DrawLine(p, 10, 20) draws from (10,20) to (0,0).
-            int left = 0;
-            left = (int)(LuaDLL.lua_tointeger(L, 2));
-            int bottom = 0;
-            bottom = (int)(LuaDLL.lua_tointeger(L, 3));
-            int right = 0;
-            right = (int)(LuaDLL.lua_tointeger(L, 4));
-            int up = 0;
-            up = (int)(LuaDLL.lua_tointeger(L, 5));
-            obj.DrawLine(left, bottom, right, up);
+            int x1 = 0;
+            x1 = (int)(LuaDLL.lua_tointeger(L, 2));
+            int y1 = 0;
+            y1 = (int)(LuaDLL.lua_tointeger(L, 3));
+            int x2 = 0;
+            x2 = (int)(LuaDLL.lua_tointeger(L, 4));
+            int y2 = 0;
+            y2 = (int)(LuaDLL.lua_tointeger(L, 5));
+            obj.DrawLine(x1, y1, x2, y2);
             return 0;
         }
 
@@ -454,7 +454,6 @@ namespace LuaInterface
 
                 // Calls the function with one argument, the point table built above.
                 wLua.L.Call(1);
-                return;
             });
 
             // Replaces any handler set before. The earlier registry reference is not released
