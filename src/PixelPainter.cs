@@ -168,7 +168,7 @@ public class PixelPainter : MonoBehaviour {
             return;
         }
 
-        if (isLastPointValid == false) {
+        if (!isLastPointValid) {
             DrawLine(lastTouch, lastTouch);
         } else {
             DrawLine(lastPoint, lastTouch);
@@ -189,7 +189,7 @@ public class PixelPainter : MonoBehaviour {
         Vector3 endLocalPos = GetLocalPosFromUICamera(endPoint);
 
         //首个点必须在范围内
-        if (IsInPosBoarderByPencilSize(beginLocalPos) == false) {
+        if (!IsInPosBoarderByPencilSize(beginLocalPos)) {
             return;
         }
         //超出范围的二个点进行矫正
@@ -241,7 +241,7 @@ public class PixelPainter : MonoBehaviour {
         }
 
         //Bresenham算法绘制直线
-        int x, y, dx, dy, e;
+        int x, y, dx, dy;
         // For steep lines the axes are swapped so the loop always steps one pixel in x. The swap
         // is undone when plotting.
         int steep = Mathf.Abs(y2 - y1) > Mathf.Abs(x2 - x1) ? 1 : 0; //斜率绝对值是否大于1,1为大于
@@ -286,20 +286,20 @@ public class PixelPainter : MonoBehaviour {
     // 修正范围
     void CorrectPosBoarderByPencilSize(ref Vector3 pos) {
         // 大纹理越界检测时，必须考虑到笔尖在边界外的情况
-        float image_temx = (image_width * 0.5f - PencilSize) / w_ratio;
-        float image_temy = (image_height * 0.5f - PencilSize) / h_ratio;
-        pos.x = (pos.x < image_temx) ? pos.x : image_temx;
-        pos.x = (pos.x > -image_temx) ? pos.x : -image_temx;
-        pos.y = (pos.y < image_temy) ? pos.y : image_temy;
-        pos.y = (pos.y > -image_temy) ? pos.y : -image_temy;
+        float limitX = (image_width * 0.5f - PencilSize) / w_ratio;
+        float limitY = (image_height * 0.5f - PencilSize) / h_ratio;
+        pos.x = (pos.x < limitX) ? pos.x : limitX;
+        pos.x = (pos.x > -limitX) ? pos.x : -limitX;
+        pos.y = (pos.y < limitY) ? pos.y : limitY;
+        pos.y = (pos.y > -limitY) ? pos.y : -limitY;
     }
 
     //判断是否在范围内
     bool IsInPosBoarderByPencilSize(Vector3 pos) {
-        float image_temx = (image_width * 0.5f - PencilSize) / w_ratio;
-        float image_temy = (image_height * 0.5f - PencilSize) / h_ratio;
+        float limitX = (image_width * 0.5f - PencilSize) / w_ratio;
+        float limitY = (image_height * 0.5f - PencilSize) / h_ratio;
         // The test uses strict comparison, so a point exactly on the limit counts as outside.
-        if (pos.x < image_temx && pos.x > -image_temx && pos.y < image_temy && pos.y > -image_temy) {
+        if (pos.x < limitX && pos.x > -limitX && pos.y < limitY && pos.y > -limitY) {
             return true;
         }
         return false;
@@ -326,7 +326,7 @@ public class PixelPainter : MonoBehaviour {
             Touch touch = Input.GetTouch(0);
             // Touches that begin outside the area are ignored. A stroke starts at the first
             // in-bounds touch.
-            if (touch.phase == TouchPhase.Began || (touch.phase == TouchPhase.Moved && touch.phase != TouchPhase.Canceled)) {
+            if (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved) {
                 Vector3 point = touch.position;
                 // point在屏幕坐标空间的z值相对于世界坐标空间来说并无意义， 原点的z值为0， 只与近裁剪面，远裁剪面，视角（透视相机）有关。
                 // 所以计算local坐标时，需要矫正z值
@@ -337,7 +337,7 @@ public class PixelPainter : MonoBehaviour {
                 Vector3 touchLocalPos = GetLocalPosFromUICamera(point);
                 if (IsInPosBoarderByPencilSize(touchLocalPos)) {
                     //move
-                    if (isDrawing == false) {
+                    if (!isDrawing) {
                         isDrawing = true;
                         // The first point of a stroke is copied into lastPoint too, so the first
                         // segment has zero length.
@@ -347,7 +347,7 @@ public class PixelPainter : MonoBehaviour {
                 }
             }
             else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) {
-                if (isDrawing == true) {
+                if (isDrawing) {
                     isDrawing = false;
                     paint_num++;
                     DrawLineHandle();
@@ -371,14 +371,12 @@ public class PixelPainter : MonoBehaviour {
     // 保存图片
     void SaveTexture(string filename) {
         byte[] bytes = renderTex.EncodeToPNG();
-        bool isErr = false;
         try {
             using (FileStream file = File.Open(filename, FileMode.Create, FileAccess.Write)) {
                 file.Write(bytes, 0, bytes.Length);
                 file.Close();
             }
         } catch (Exception e) {
-            isErr = true;
             UnityEngine.Debug.LogWarning(e.Message);
         }
     }
@@ -394,16 +392,16 @@ public class PixelPainter : MonoBehaviour {
         }
 
         int max = pointLoc.Count;
-        int pointFound = -1, fromIndex = 0;
-        int lastPoint = 0;//记录当前处理的线段起点
-        int recordLastPoint = max - 1;//记录当前处理的线段终点
+        int lastKept = -1, lastQueued = 0;
+        int segStart = 0;//记录当前处理的线段起点
+        int segEnd = max - 1;//记录当前处理的线段终点
 
         // The work queue of index ranges is sized to the number of index pairs, n*(n-1)/2. For 100
         // points that is 4950 rows of ints in each array.
-        int[,] recordNotFoundPoints = new int[max * (max - 1) / 2, 2];
-        recordNotFoundPoints[0, 0] = 0;
-        recordNotFoundPoints[0, 1] = max - 1;
-        int[,] notFoundPoints = new int[max * (max - 1) / 2, 2];
+        int[,] pendingSegments = new int[max * (max - 1) / 2, 2];
+        pendingSegments[0, 0] = 0;
+        pendingSegments[0, 1] = max - 1;
+        int[,] keptSegments = new int[max * (max - 1) / 2, 2];
         int curLine = 0; //记录已处理线段总数
 
         double LongestDistan = 0;
@@ -411,10 +409,9 @@ public class PixelPainter : MonoBehaviour {
         int distanPoint = 0;
 
         while (true) {
-            Vector3 pc = pointLoc[lastPoint];
-            double[] tempLine = lineFunction((int)pc.x, (int)pointLoc[lastPoint].y, (int)pointLoc[recordLastPoint].x, (int)pointLoc[recordLastPoint].y);
+            double[] tempLine = lineFunction((int)pointLoc[segStart].x, (int)pointLoc[segStart].y, (int)pointLoc[segEnd].x, (int)pointLoc[segEnd].y);
 
-            for (int ii = lastPoint; ii <= recordLastPoint; ii++) {
+            for (int ii = segStart; ii <= segEnd; ii++) {
                 if (ii < 0 || ii >= pointLoc.Count) {
                     continue;
                 }
@@ -429,47 +426,47 @@ public class PixelPainter : MonoBehaviour {
             // A point at least YuZhi away from the chord splits the range in two, and both halves
             // are queued. Otherwise the range is kept as a single segment.
             if (LongestDistan >= YuZhi) {//没满足阈值
-                fromIndex++;
-                recordNotFoundPoints[fromIndex, 0] = lastPoint;
-                recordNotFoundPoints[fromIndex, 1] = distanPoint;
+                lastQueued++;
+                pendingSegments[lastQueued, 0] = segStart;
+                pendingSegments[lastQueued, 1] = distanPoint;
 
-                fromIndex++;
-                recordNotFoundPoints[fromIndex, 0] = distanPoint;
-                recordNotFoundPoints[fromIndex, 1] = recordLastPoint;
+                lastQueued++;
+                pendingSegments[lastQueued, 0] = distanPoint;
+                pendingSegments[lastQueued, 1] = segEnd;
 
                 LongestDistan = 0;
 
                 curLine++;
-                lastPoint = recordNotFoundPoints[curLine, 0];
-                recordLastPoint = recordNotFoundPoints[curLine, 1];
+                segStart = pendingSegments[curLine, 0];
+                segEnd = pendingSegments[curLine, 1];
             }
             else {// 满足阈值
-                pointFound++;
-                notFoundPoints[pointFound, 0] = lastPoint;
-                notFoundPoints[pointFound, 1] = recordLastPoint;
-                if (curLine == fromIndex) {
+                lastKept++;
+                keptSegments[lastKept, 0] = segStart;
+                keptSegments[lastKept, 1] = segEnd;
+                if (curLine == lastQueued) {
                     break;
                 }
                 LongestDistan = 0;
                 curLine++;
-                lastPoint = recordNotFoundPoints[curLine, 0];
-                recordLastPoint = recordNotFoundPoints[curLine, 1];
+                segStart = pendingSegments[curLine, 0];
+                segEnd = pendingSegments[curLine, 1];
             }
         }
         //整理满足阈值的点
         // The kept segments were found breadth-first; they are emitted in stroke order, by start.
-        int[] starts = new int[pointFound + 1], order = new int[pointFound + 1];
-        for (int k = 0; k <= pointFound; k++) {
-            starts[k] = notFoundPoints[k, 0];
+        int[] starts = new int[lastKept + 1], order = new int[lastKept + 1];
+        for (int k = 0; k <= lastKept; k++) {
+            starts[k] = keptSegments[k, 0];
             order[k] = k;
         }
         Array.Sort(starts, order);
         foreach (int ii in order) {
-            int iC = notFoundPoints[ii, 0];
+            int iC = keptSegments[ii, 0];
             if (iC >= 0 && iC < pointLoc.Count) {
                 result.Add(pointLoc[iC]);
             }
-            iC = notFoundPoints[ii, 1];
+            iC = keptSegments[ii, 1];
             if (iC >= 0 && iC < pointLoc.Count) {
                 result.Add(pointLoc[iC]);
             }
