@@ -546,14 +546,14 @@ public class CECGameCamCtrl
 		m_bManualTurning = false;
 		
 		// 目标需要：角色看向正前方，屏幕下方为角色背后，俯仰角为相机缺省角度
-		Vector3 vHostPos = goHost.transform.forward;
+		Vector3 vHostDir = goHost.transform.forward;
 		m_fDistOffsetDest = GetQuickRecoverDist();
 		m_fPitchDegDest = GetPitchDegDest(GetQuickRecoverDist());
 		
 		// Vector3.Angle only gives 0..180. A host facing negative x is mirrored to 180..360, so
 		// yaw covers the full circle.
-		m_fYawDegDest = Vector3.Angle(CECGameCamCtrl.g_vAxisZ, vHostPos);
-		if(vHostPos.x < 0.0f)
+		m_fYawDegDest = Vector3.Angle(CECGameCamCtrl.g_vAxisZ, vHostDir);
+		if(vHostDir.x < 0.0f)
 		{
 			m_fYawDegDest = 360.0f - m_fYawDegDest;
 		}
@@ -832,7 +832,6 @@ public class CECGameCamCtrl
 		{
 			return;
 		}
-		float fDt = dt;
 		
 			float speed = Math.Max (CAM_FOLLOW_SPEED_MIN, HostRunSpeed * 1.5f);
             Vector3 vPlayerPos;
@@ -856,8 +855,6 @@ public class CECGameCamCtrl
 	
 	protected void UpdateCameraOrientation(float dt)
 	{
-		float fDt = dt;
-		
 		// Steps toward the target along the shortest wrapped angle, at most speed*dt per frame.
 		// When the remainder is within one step it snaps and ends the gradual change.
 		if( (m_dwAutoOritMask & CECGameCamCtrl.AUTO_ORIENT_PINTH) > 0 || m_bChangingPitch )
@@ -865,7 +862,7 @@ public class CECGameCamCtrl
 			// GetDiff
 			float fDiff = ClipDegreeDiff(m_fPitchDegDest - m_fPitchDeg);
 			
-			float fCamPitchSpeed = GetCamPitchSpeed(fDiff)*fDt;
+			float fCamPitchSpeed = GetCamPitchSpeed(fDiff)*dt;
 			if(fDiff > fCamPitchSpeed)
 			{
 				m_fPitchDeg += fCamPitchSpeed;
@@ -888,7 +885,7 @@ public class CECGameCamCtrl
 			// GetDiff
 			float fDiff = ClipDegreeDiff(m_fYawDegDest - m_fYawDeg);
 			
-			float fCamYawSpeed = GetCamYawSpeed(fDiff)*fDt;
+			float fCamYawSpeed = GetCamYawSpeed(fDiff)*dt;
 			if(fDiff > fCamYawSpeed)
 			{
 				m_fYawDeg += fCamYawSpeed;
@@ -1022,9 +1019,7 @@ public class CECGameCamCtrl
 	
 	protected float GetQuickRecoverDist()
 	{
-		float fDist = l_fCamQuickRecoverDist; // 默认值改为8
-		
-		return fDist;
+		return l_fCamQuickRecoverDist; // 默认值改为8
 	}
 	
 	// Quick recover
@@ -1285,7 +1280,7 @@ public class CECGameCamCtrl
         if (bLookingOrRef && !m_bLookingAtBone) { return false; }
         GameObject goRef = mLookBoneModel;
         if (!goRef) { return false; }
-        if (!goRef || mLookAtBone.Length <= 0) { return false; }
+        if (mLookAtBone.Length <= 0) { return false; }
         bool bRet = false;
         Vector3 vBonePos = m_vCamLookAt;
 
