@@ -516,12 +516,12 @@ namespace LuaInterface
                     return 1;
                 }
                 // A nil or missing count means 0, which returns an empty string. A count wider
-                // than int loses its high bits in the cast. A negative count makes ReadBytes
+                // than int loses its high bits in lua_tointeger. A negative count makes ReadBytes
                 // throw, and that becomes a script error.
                 int byteNum = 0;
                 if (!LuaDLL.lua_isnil(L, 2))
                 {
-                    byteNum = (int)LuaDLL.lua_tointeger(L, 2);                    
+                    byteNum = LuaDLL.lua_tointeger(L, 2);                    
                 }
                 // Near the end of the stream ReadBytes returns fewer bytes than asked instead of
                 // throwing. For example, asking for 8 with 3 bytes left returns 3.
@@ -569,7 +569,7 @@ namespace LuaInterface
                 {
                     // The count is in bytes, not characters. Since each UTF-16 unit takes 2 bytes,
                     // 6 bytes give 3 characters.
-                    byteNum = (int)LuaDLL.lua_tointeger(L, 2);                    
+                    byteNum = LuaDLL.lua_tointeger(L, 2);                    
                 }
                 byte[] data = obj.ReadBytes(byteNum);
                 // The bytes are decoded as UTF-16 little-endian. An odd trailing byte decodes to a

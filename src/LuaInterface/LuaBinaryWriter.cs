@@ -56,7 +56,7 @@ namespace LuaInterface
                 return 1;
             }
             Double arg0 = 0;
-            arg0 = (Double)LuaDLL.lua_tonumber(L, 2);
+            arg0 = LuaDLL.lua_tonumber(L, 2);
 
             obj.Write(arg0);
             return 0;
@@ -90,7 +90,7 @@ namespace LuaInterface
                 return 1;
             }
             Int32 arg0 = 0;
-            arg0 = (Int32)LuaDLL.lua_tointeger(L, 2);
+            arg0 = LuaDLL.lua_tointeger(L, 2);
 
             obj.Write(arg0);
             return 0;

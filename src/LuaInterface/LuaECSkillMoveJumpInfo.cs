@@ -85,7 +85,7 @@ namespace LuaInterface
 			}
 			// lua_tointeger gives 0 for a non-number argument, so a bad value silently writes
 			// zero.
-			self.PerformIdx = (System.Int32)LuaDLL.lua_tointeger(L, 2);
+			self.PerformIdx = LuaDLL.lua_tointeger(L, 2);
 			return 0;
 		}
 

@@ -45,7 +45,7 @@ namespace LuaInterface
 				LuaDLL.lua_error(L);
 				return 1;
 			}
-			self.ID = (System.Int32)LuaDLL.lua_tointeger(L, 2);
+			self.ID = LuaDLL.lua_tointeger(L, 2);
 			return 0;
 		}
 

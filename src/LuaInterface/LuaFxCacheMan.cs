@@ -89,7 +89,7 @@ namespace LuaInterface
 			}
 			// The Lua integer is narrowed to int, so values outside the int range wrap instead of
 			// failing.
-			o.maxFxCount = (int)LuaDLL.lua_tointeger(L, 2);
+			o.maxFxCount = LuaDLL.lua_tointeger(L, 2);
 			return 0;
         }
 
@@ -118,7 +118,7 @@ namespace LuaInterface
 				return 1;
 			}
 			// Same int narrowing as maxFxCount. No range or sign check happens here.
-			o.maxUnusedFxCount = (int)LuaDLL.lua_tointeger(L, 2);
+			o.maxUnusedFxCount = LuaDLL.lua_tointeger(L, 2);
 			return 0;
         }
 
@@ -138,7 +138,7 @@ namespace LuaInterface
         {
 			// Reads index 1 because there is no self. Calling it with method syntax would shift
 			// the value to index 2.
-			FxCacheMan.lodLevel = (int)LuaDLL.lua_tointeger(L, 1);
+			FxCacheMan.lodLevel = LuaDLL.lua_tointeger(L, 1);
 			return 0;
         }
 
@@ -152,7 +152,7 @@ namespace LuaInterface
         [MonoPInvokeCallbackAttribute(typeof(LuaCSFunction))]
         public static int set_HighLodLevel(IntPtr L)
         {
-			FxCacheMan.HighLodLevel = (int)LuaDLL.lua_tointeger(L, 1);
+			FxCacheMan.HighLodLevel = LuaDLL.lua_tointeger(L, 1);
 			return 0;
         }
 
@@ -166,7 +166,7 @@ namespace LuaInterface
         [MonoPInvokeCallbackAttribute(typeof(LuaCSFunction))]
         public static int set_MidLodLevel(IntPtr L)
         {
-			FxCacheMan.MidLodLevel = (int)LuaDLL.lua_tointeger(L, 1);
+			FxCacheMan.MidLodLevel = LuaDLL.lua_tointeger(L, 1);
 			return 0;
         }
 
@@ -187,8 +187,8 @@ namespace LuaInterface
 		[MonoPInvokeCallbackAttribute(typeof(LuaCSFunction))]
 		public static int GetMaxLodCostLevelCount(IntPtr L)
 		{
-			int _level = (int)LuaDLL.lua_tointeger(L, 1);
-			int _type = (int)LuaDLL.lua_tointeger(L, 2);
+			int _level = LuaDLL.lua_tointeger(L, 1);
+			int _type = LuaDLL.lua_tointeger(L, 2);
 			int LuaReturn = FxCacheMan.GetMaxLodCostLevelCount(_level, _type);
 			LuaDLL.lua_pushinteger(L, LuaReturn);
 			return 1;
@@ -199,9 +199,9 @@ namespace LuaInterface
 		[MonoPInvokeCallbackAttribute(typeof(LuaCSFunction))]
 		public static int SetMaxLodCostLevelCount(IntPtr L)
 		{
-			int _level = (int)LuaDLL.lua_tointeger(L, 1);
-			int _type = (int)LuaDLL.lua_tointeger(L, 2);
-			int _count = (int)LuaDLL.lua_tointeger(L, 3);
+			int _level = LuaDLL.lua_tointeger(L, 1);
+			int _type = LuaDLL.lua_tointeger(L, 2);
+			int _count = LuaDLL.lua_tointeger(L, 3);
 			FxCacheMan.SetMaxLodCostLevelCount(_level, _type, _count);
 			return 0;
 		}
@@ -212,8 +212,8 @@ namespace LuaInterface
 		[MonoPInvokeCallbackAttribute(typeof(LuaCSFunction))]
 		public static int GetCurLodCostLevelCount(IntPtr L)
 		{
-			int _level = (int)LuaDLL.lua_tointeger(L, 1);
-			int _type = (int)LuaDLL.lua_tointeger(L, 2);
+			int _level = LuaDLL.lua_tointeger(L, 1);
+			int _type = LuaDLL.lua_tointeger(L, 2);
 			int LuaReturn = FxCacheMan.GetCurLodCostLevelCount(_level, _type);
 			LuaDLL.lua_pushinteger(L, LuaReturn);
 			return 1;
@@ -224,9 +224,9 @@ namespace LuaInterface
 		[MonoPInvokeCallbackAttribute(typeof(LuaCSFunction))]
 		public static int SetCurLodCostLevelCount(IntPtr L)
 		{
-			int _level = (int)LuaDLL.lua_tointeger(L, 1);
-			int _type = (int)LuaDLL.lua_tointeger(L, 2);
-			int _count = (int)LuaDLL.lua_tointeger(L, 3);
+			int _level = LuaDLL.lua_tointeger(L, 1);
+			int _type = LuaDLL.lua_tointeger(L, 2);
+			int _count = LuaDLL.lua_tointeger(L, 3);
 			FxCacheMan.SetCurLodCostLevelCount(_level, _type, _count);
 			return 0;
 		}
@@ -249,7 +249,7 @@ namespace LuaInterface
 			// A missing path reads as null and is passed through unchanged.
 			_path_res = LuaDLL.lua_tostring(L, 2);
 			int _level;
-			_level = (int)LuaDLL.lua_tointeger(L, 3);
+			_level = LuaDLL.lua_tointeger(L, 3);
 			FxOne LuaReturn = o.RequestFx(_path_res, _level);
 			string LuaReturn_class = LuaReturn == null ? string.Empty : LuaReturn.GetType().Name;
 			// An optional fourth argument overrides the runtime type name used to bind the proxy.

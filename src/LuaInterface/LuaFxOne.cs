@@ -83,7 +83,7 @@ namespace LuaInterface
 				return 1;
 			}
 			// Narrowed to int, so large Lua integers wrap.
-			o.id = (int)LuaDLL.lua_tointeger(L, 2);
+			o.id = LuaDLL.lua_tointeger(L, 2);
 			return 0;
         }
 

@@ -183,7 +183,7 @@ public class LuaIGCloudVoice
 		int timeout = 0;
 		// lua_tointeger returns 0 for a missing or non-numeric argument, so an omitted timeout
 		// reaches the SDK as 0 rather than as an error.
-		timeout = (int)LuaDLL.lua_tointeger(L, 3);
+		timeout = LuaDLL.lua_tointeger(L, 3);
 		
 		int ret = objSelf.JoinTeamRoom(roomName, timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -211,7 +211,7 @@ public class LuaIGCloudVoice
 		role = (gcloud_voice.GCloudVoiceRole)LuaDLL.lua_tointeger(L, 3);
 		
 		int timeout = 0;
-		timeout = (int)LuaDLL.lua_tointeger(L, 4);
+		timeout = LuaDLL.lua_tointeger(L, 4);
 		
 		int ret = objSelf.JoinNationalRoom(roomName, role, timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -234,7 +234,7 @@ public class LuaIGCloudVoice
 		roomName = LuaDLL.lua_tostring(L, 2);
 		
 		int timeout = 0;
-		timeout = (int)LuaDLL.lua_tointeger(L, 3);
+		timeout = LuaDLL.lua_tointeger(L, 3);
 		
 		int ret = objSelf.JoinFMRoom(roomName, timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -257,7 +257,7 @@ public class LuaIGCloudVoice
 		roomName = LuaDLL.lua_tostring(L, 2);
 		
 		int timeout = 0;
-		timeout = (int)LuaDLL.lua_tointeger(L, 3);
+		timeout = LuaDLL.lua_tointeger(L, 3);
 		
 		int ret = objSelf.QuitRoom(roomName, timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -345,7 +345,7 @@ public class LuaIGCloudVoice
 		}
 		
 		int timeout = 0;
-		timeout = (int)LuaDLL.lua_tointeger(L, 2);
+		timeout = LuaDLL.lua_tointeger(L, 2);
 		
 		int ret = objSelf.ApplyMessageKey(timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -365,7 +365,7 @@ public class LuaIGCloudVoice
 		}
 		
 		int msTime = 0;
-		msTime = (int)LuaDLL.lua_tointeger(L, 2);
+		msTime = LuaDLL.lua_tointeger(L, 2);
 		
 		int ret = objSelf.SetMaxMessageLength(msTime);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -425,7 +425,7 @@ public class LuaIGCloudVoice
 		filePath = LuaDLL.lua_tostring(L, 2);
 		
 		int timeout = 0;
-		timeout = (int)LuaDLL.lua_tointeger(L, 3);
+		timeout = LuaDLL.lua_tointeger(L, 3);
 		
 		int ret = objSelf.UploadRecordedFile(filePath, timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -451,7 +451,7 @@ public class LuaIGCloudVoice
 		filePath = LuaDLL.lua_tostring(L, 3);
 		
 		int timeout = 0;
-		timeout = (int)LuaDLL.lua_tointeger(L, 4);
+		timeout = LuaDLL.lua_tointeger(L, 4);
 		
 		int ret = objSelf.DownloadRecordedFile(fileID, filePath, timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -511,10 +511,10 @@ public class LuaIGCloudVoice
 		fileID = LuaDLL.lua_tostring(L, 2);
 		
 		int code = 0;
-		code = (int)LuaDLL.lua_tointeger(L, 3);
+		code = LuaDLL.lua_tointeger(L, 3);
 		
 		int timeout = 0;
-		timeout = (int)LuaDLL.lua_tointeger(L, 4);
+		timeout = LuaDLL.lua_tointeger(L, 4);
 		
 		int ret = objSelf.SpeechToText(fileID, code, timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -534,7 +534,7 @@ public class LuaIGCloudVoice
 		}
 		
 		int memberID = 0;
-		memberID = (int)LuaDLL.lua_tointeger(L, 2);
+		memberID = LuaDLL.lua_tointeger(L, 2);
 		
 		bool flag = false;
 		// lua_toboolean follows Lua truthiness: only nil and false give false, so the number 0
@@ -638,7 +638,7 @@ public class LuaIGCloudVoice
 		}
 		
 		int volume = 0;
-		volume = (int)LuaDLL.lua_tointeger(L, 2);
+		volume = LuaDLL.lua_tointeger(L, 2);
 		
 		int ret = objSelf.SetSpeakerVolume(volume);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -688,7 +688,7 @@ public class LuaIGCloudVoice
             // Lua arrays start at 1, so element i of the C# list is Lua key i + 1.
             LuaDLL.lua_pushinteger(L, i + 1);
             LuaDLL.lua_gettable(L, 3);
-            item = (int)LuaDLL.lua_tointeger(L, -1);
+            item = LuaDLL.lua_tointeger(L, -1);
             // Pops the fetched value so the table stays at a fixed stack position for the next
             // iteration.
             LuaDLL.lua_pop(L, 1);
@@ -787,10 +787,10 @@ public class LuaIGCloudVoice
 		authBuffer = LuaDLL.lua_tostring(L, 3);
 		
 		int memberID = 0;
-		memberID = (int)LuaDLL.lua_tointeger(L, 4);
+		memberID = LuaDLL.lua_tointeger(L, 4);
 		
 		int timeout = 0;
-		timeout = (int)LuaDLL.lua_tointeger(L, 5);
+		timeout = LuaDLL.lua_tointeger(L, 5);
 		
 		int ret = objSelf.JoinTeamRoom(roomName, authBuffer, memberID, timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -820,13 +820,13 @@ public class LuaIGCloudVoice
 		authBuffer = LuaDLL.lua_tostring(L, 3);
 		
 		int memberID = 0;
-		memberID = (int)LuaDLL.lua_tointeger(L, 4);
+		memberID = LuaDLL.lua_tointeger(L, 4);
 		
 		gcloud_voice.GCloudVoiceRole role = 0;
 		role = (gcloud_voice.GCloudVoiceRole)LuaDLL.lua_tointeger(L, 5);
 		
 		int timeout = 0;
-		timeout = (int)LuaDLL.lua_tointeger(L, 6);
+		timeout = LuaDLL.lua_tointeger(L, 6);
 		
 		int ret = objSelf.JoinNationalRoom(roomName, authBuffer, memberID, role, timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -852,10 +852,10 @@ public class LuaIGCloudVoice
 		roomName = LuaDLL.lua_tostring(L, 2);
 		
 		int memberID = 0;
-		memberID = (int)LuaDLL.lua_tointeger(L, 3);
+		memberID = LuaDLL.lua_tointeger(L, 3);
 		
 		int timeout = 0;
-		timeout = (int)LuaDLL.lua_tointeger(L, 4);
+		timeout = LuaDLL.lua_tointeger(L, 4);
 		
 		int ret = objSelf.ApplyMessageKey(roomName, memberID, timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -884,13 +884,13 @@ public class LuaIGCloudVoice
 		language = LuaDLL.lua_tostring(L, 3);
 		
 		int appID = 0;
-		appID = (int)LuaDLL.lua_tointeger(L, 4);
+		appID = LuaDLL.lua_tointeger(L, 4);
 		
 		int code = 0;
-		code = (int)LuaDLL.lua_tointeger(L, 5);
+		code = LuaDLL.lua_tointeger(L, 5);
 		
 		int timeout = 0;
-		timeout = (int)LuaDLL.lua_tointeger(L, 6);
+		timeout = LuaDLL.lua_tointeger(L, 6);
 		
 		int ret = objSelf.SpeechToText(fileID, language, appID, code, timeout);
 		LuaDLL.lua_pushinteger(L, ret);
@@ -930,7 +930,7 @@ public class LuaIGCloudVoice
 		}
 		
 		int volume = 0;
-		volume = (int)LuaDLL.lua_tointeger(L, 2);
+		volume = LuaDLL.lua_tointeger(L, 2);
 		
 		int ret = objSelf.SetMicVolume(volume);
 		LuaDLL.lua_pushinteger(L, ret);

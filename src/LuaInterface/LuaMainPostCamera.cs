@@ -71,7 +71,7 @@ public class LuaMainPostCamera {
         return 1;
     }
     // The mask is truncated to int. A non-number value gives 0, which culls every layer.
-    obj.PostCullMask=(int)LuaDLL.lua_tointeger(L,2);
+    obj.PostCullMask=LuaDLL.lua_tointeger(L,2);
     return 0;
   }
   [MonoPInvokeCallback(typeof(LuaCSFunction))]
@@ -99,7 +99,7 @@ public class LuaMainPostCamera {
         LuaDLL.lua_error(L);
         return 1;
     }
-    obj.CullMask=(int)LuaDLL.lua_tointeger(L,2);
+    obj.CullMask=LuaDLL.lua_tointeger(L,2);
     return 0;
   }
   [MonoPInvokeCallback(typeof(LuaCSFunction))]

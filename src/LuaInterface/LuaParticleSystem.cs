@@ -468,8 +468,8 @@ public static int set_maxParticles(IntPtr L)
         return 1;
     }
     // A Lua number with a fractional part is narrowed by lua_tointeger, for example 10.7 becomes
-    // 10 or 11 depending on the Lua build, before the int cast.
-    obj.maxParticles = (int)LuaDLL.lua_tointeger(L, 2);
+    // 10 or 11 depending on the Lua build.
+    obj.maxParticles = LuaDLL.lua_tointeger(L, 2);
     return 0;
 }
 
@@ -565,7 +565,7 @@ public static int SetParticles(IntPtr L)
     arg0 = arr0.ToArray();
     int arg1 = 0;
     // A missing or non-numeric count reads as 0.
-    arg1 = (int)LuaDLL.lua_tointeger(L, 3);
+    arg1 = LuaDLL.lua_tointeger(L, 3);
     obj.SetParticles(arg0, arg1);
     return 0;
 }
@@ -871,7 +871,7 @@ public static int Emit(IntPtr L)
         return 1;
     }
     int arg0 = 0;
-    arg0 = (int)LuaDLL.lua_tointeger(L, 2);
+    arg0 = LuaDLL.lua_tointeger(L, 2);
     obj.Emit(arg0);
     return 0;
 }

@@ -44,7 +44,7 @@ namespace LuaInterface
             { LuaStatic.traceback(L, "nullobj call"); LuaDLL.lua_error(L); return 1; }
             // Lua numbers are truncated to int here. A non-numeric argument reads as 0 under
             // standard lua_tointeger rules.
-            obj.PencilSize = (int)(LuaDLL.lua_tointeger(L, 2));
+            obj.PencilSize = LuaDLL.lua_tointeger(L, 2);
             return 0;
         }
 
@@ -139,7 +139,7 @@ namespace LuaInterface
             { LuaStatic.traceback(L, "nullobj call"); LuaDLL.lua_error(L); return 1; }
             // Only the stored size changes here. Whether the canvas is rebuilt depends on
             // PixelPainter itself.
-            obj.image_width = (int)(LuaDLL.lua_tointeger(L, 2));
+            obj.image_width = LuaDLL.lua_tointeger(L, 2);
             return 0;
         }
 
@@ -159,7 +159,7 @@ namespace LuaInterface
             PixelPainter obj = Funcs.GetObj(L, 1) as PixelPainter;
             if (obj == null)
             { LuaStatic.traceback(L, "nullobj call"); LuaDLL.lua_error(L); return 1; }
-            obj.image_height = (int)(LuaDLL.lua_tointeger(L, 2));
+            obj.image_height = LuaDLL.lua_tointeger(L, 2);
             return 0;
         }
 
@@ -180,7 +180,7 @@ namespace LuaInterface
             if (obj == null)
             { LuaStatic.traceback(L, "nullobj call"); LuaDLL.lua_error(L); return 1; }
             // Passed through unchanged as an integer, with no range check.
-            obj.YuZhi = (int)(LuaDLL.lua_tointeger(L, 2));
+            obj.YuZhi = LuaDLL.lua_tointeger(L, 2);
             return 0;
         }
 
@@ -201,7 +201,7 @@ namespace LuaInterface
             if (obj == null)
             { LuaStatic.traceback(L, "nullobj call"); LuaDLL.lua_error(L); return 1; }
             // No range check here. Zero or negative values go straight to PixelPainter.
-            obj.MaxPointsCount = (int)(LuaDLL.lua_tointeger(L, 2));
+            obj.MaxPointsCount = LuaDLL.lua_tointeger(L, 2);
             return 0;
         }
 
@@ -259,13 +259,13 @@ namespace LuaInterface
             // Arguments are taken positionally as x1, y1, x2, y2 from slots 2 to 5. A
             // missing one reads as 0, so DrawLine(p, 10, 20) draws from (10,20) to (0,0).
             int x1 = 0;
-            x1 = (int)(LuaDLL.lua_tointeger(L, 2));
+            x1 = LuaDLL.lua_tointeger(L, 2);
             int y1 = 0;
-            y1 = (int)(LuaDLL.lua_tointeger(L, 3));
+            y1 = LuaDLL.lua_tointeger(L, 3);
             int x2 = 0;
-            x2 = (int)(LuaDLL.lua_tointeger(L, 4));
+            x2 = LuaDLL.lua_tointeger(L, 4);
             int y2 = 0;
-            y2 = (int)(LuaDLL.lua_tointeger(L, 5));
+            y2 = LuaDLL.lua_tointeger(L, 5);
             obj.DrawLine(x1, y1, x2, y2);
             return 0;
         }
