@@ -17,12 +17,7 @@ public partial class GameLuaInterface
 	{
 		for (int i = 1; i <= 2; i++)
 		{
-			if (!lDLL.lua_isnumber(L, i))
-			{
-				lDLL.lua_pushstring(L, "AddCoolDownData: param " + i + " must be number");
-				lDLL.lua_error(L);
-				return 1;
-			}
+			NeedParam(L, lDLL.lua_isnumber(L, i), "AddCoolDownData", i, "number");
 		}
 
 		CoolDownMan.Data[lDLL.lua_tointeger(L, 1)] = new CoolDownMan.CoolDown { Start = Time.time, Total = (float)lDLL.lua_tonumber(L, 2) };
@@ -35,12 +30,7 @@ public partial class GameLuaInterface
 	{
 		for (int i = 1; i <= 3; i++)
 		{
-			if (!lDLL.lua_isnumber(L, i))
-			{
-				lDLL.lua_pushstring(L, "UpdateCoolDownData: param " + i + " must be number");
-				lDLL.lua_error(L);
-				return 1;
-			}
+			NeedParam(L, lDLL.lua_isnumber(L, i), "UpdateCoolDownData", i, "number");
 		}
 
 		float remain = (float)lDLL.lua_tonumber(L, 2);
@@ -53,12 +43,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int GetCoolDownData(IntPtr L)
 	{
-		if (!lDLL.lua_isnumber(L, 1))
-		{
-			lDLL.lua_pushstring(L, "GetCoolDownData: param 1 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isnumber(L, 1), "GetCoolDownData", 1, "number");
 
 		int id = lDLL.lua_tointeger(L, 1);
 		CoolDownMan.CoolDown cd;
@@ -77,18 +62,8 @@ public partial class GameLuaInterface
 	public static int AddCoolDownComponent(IntPtr L)
 	{
 		GameObject go = Funcs.GetObj(L, 1) as GameObject;
-		if (go == null)
-		{
-			lDLL.lua_pushstring(L, "AddCoolDownComponent: param 1 must be GameObject");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isnumber(L, 2))
-		{
-			lDLL.lua_pushstring(L, "AddCoolDownComponent: param 2 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, go != null, "AddCoolDownComponent", 1, "GameObject");
+		NeedParam(L, lDLL.lua_isnumber(L, 2), "AddCoolDownComponent", 2, "number");
 
 		go.AddComponent<CountDownComponent>().CdId = lDLL.lua_tointeger(L, 2);
 		return 0;
@@ -99,18 +74,8 @@ public partial class GameLuaInterface
 	public static int AddTimeStampCountDownComponent(IntPtr L)
 	{
 		GameObject go = Funcs.GetObj(L, 1) as GameObject;
-		if (go == null)
-		{
-			lDLL.lua_pushstring(L, "AddTimeStampCountDownComponent: param 1 must be GameObject");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isnumber(L, 2))
-		{
-			lDLL.lua_pushstring(L, "AddTimeStampCountDownComponent: param 2 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, go != null, "AddTimeStampCountDownComponent", 1, "GameObject");
+		NeedParam(L, lDLL.lua_isnumber(L, 2), "AddTimeStampCountDownComponent", 2, "number");
 
 		go.AddComponent<CountDownComponent>().EndStamp = lDLL.lua_tointeger(L, 2);
 		return 0;
@@ -120,18 +85,8 @@ public partial class GameLuaInterface
 	public static int SetProgress(IntPtr L)
 	{
 		GameObject go = Funcs.GetObj(L, 1) as GameObject;
-		if (go == null)
-		{
-			lDLL.lua_pushstring(L, "SetProgress: param 1 must be GameObject");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isnumber(L, 2))
-		{
-			lDLL.lua_pushstring(L, "SetProgress: param 2 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, go != null, "SetProgress", 1, "GameObject");
+		NeedParam(L, lDLL.lua_isnumber(L, 2), "SetProgress", 2, "number");
 
 		UIProgressBar bar = go.GetComponent<UIProgressBar>();
 		if (bar == null)
@@ -151,19 +106,9 @@ public partial class GameLuaInterface
 	{
 		for (int i = 1; i <= 2; i++)
 		{
-			if (!lDLL.lua_isnumber(L, i))
-			{
-				lDLL.lua_pushstring(L, "SetShakeDetectorParam: param " + i + " must be number");
-				lDLL.lua_error(L);
-				return 1;
-			}
+			NeedParam(L, lDLL.lua_isnumber(L, i), "SetShakeDetectorParam", i, "number");
 		}
-		if (!lDLL.lua_isfunction(L, 3))
-		{
-			lDLL.lua_pushstring(L, "SetShakeDetectorParam: param 3 must be function");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isfunction(L, 3), "SetShakeDetectorParam", 3, "function");
 
 		if (ShakeDetector.Cb != 0 && ShakeDetector.State == wLua.L)
 			lDLL.luaL_unref(L, lInx.LUA_REGISTRYINDEX, ShakeDetector.Cb);
@@ -182,12 +127,7 @@ public partial class GameLuaInterface
 	public static int GetMaxNGUIDepthRecursively(IntPtr L)
 	{
 		GameObject go = Funcs.GetObj(L, 1) as GameObject;
-		if (go == null)
-		{
-			lDLL.lua_pushstring(L, "GetMaxNGUIDepthRecursively: param 1 must be GameObject");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, go != null, "GetMaxNGUIDepthRecursively", 1, "GameObject");
 
 		int max = int.MinValue;
 		foreach (UIWidget w in go.GetComponentsInChildren<UIWidget>(true))
@@ -203,18 +143,8 @@ public partial class GameLuaInterface
 	public static int AddNGUIDepthRecursively(IntPtr L)
 	{
 		GameObject go = Funcs.GetObj(L, 1) as GameObject;
-		if (go == null)
-		{
-			lDLL.lua_pushstring(L, "AddNGUIDepthRecursively: param 1 must be GameObject");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isnumber(L, 2))
-		{
-			lDLL.lua_pushstring(L, "AddNGUIDepthRecursively: param 2 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, go != null, "AddNGUIDepthRecursively", 1, "GameObject");
+		NeedParam(L, lDLL.lua_isnumber(L, 2), "AddNGUIDepthRecursively", 2, "number");
 
 		int delta = lDLL.lua_tointeger(L, 2);
 		foreach (UIWidget w in go.GetComponentsInChildren<UIWidget>(true))
@@ -229,12 +159,7 @@ public partial class GameLuaInterface
 	public static int UIReleaseInactive(IntPtr L)
 	{
 		GameObject root = Funcs.GetObj(L, 1) as GameObject;
-		if (root == null)
-		{
-			lDLL.lua_pushstring(L, "UIReleaseInactive: param 1 must be GameObject");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, root != null, "UIReleaseInactive", 1, "GameObject");
 
 		for (int i = root.transform.childCount - 1; i >= 0; i--)
 		{
@@ -250,24 +175,9 @@ public partial class GameLuaInterface
 	public static int FontRequestCharactersInTexture(IntPtr L)
 	{
 		Font font = Funcs.GetObj(L, 1) as Font;
-		if (font == null)
-		{
-			lDLL.lua_pushstring(L, "FontRequestCharactersInTexture: param 1 must be Font");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isstring(L, 2))
-		{
-			lDLL.lua_pushstring(L, "FontRequestCharactersInTexture: param 2 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isnumber(L, 3))
-		{
-			lDLL.lua_pushstring(L, "FontRequestCharactersInTexture: param 3 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, font != null, "FontRequestCharactersInTexture", 1, "Font");
+		NeedParam(L, lDLL.lua_isstring(L, 2), "FontRequestCharactersInTexture", 2, "string");
+		NeedParam(L, lDLL.lua_isnumber(L, 3), "FontRequestCharactersInTexture", 3, "number");
 
 		font.RequestCharactersInTexture(lDLL.lua_tostring(L, 2), lDLL.lua_tointeger(L, 3));
 		return 0;
@@ -277,12 +187,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int EnableAndroidKeyBoard(IntPtr L)
 	{
-		if (!lDLL.lua_isboolean(L, 1))
-		{
-			lDLL.lua_pushstring(L, "EnableAndroidKeyBoard: param 1 must be boolean");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isboolean(L, 1), "EnableAndroidKeyBoard", 1, "boolean");
 
 		if (lDLL.lua_toboolean(L, 1))
 			androidKeyboard = TouchScreenKeyboard.Open("");

@@ -13,12 +13,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int ShowFPS(IntPtr L)
 	{
-		if (!lDLL.lua_isboolean(L, 1))
-		{
-			lDLL.lua_pushstring(L, "ShowFPS: param 1 must be boolean");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isboolean(L, 1), "ShowFPS", 1, "boolean");
 
 		DebugStat.Fps = lDLL.lua_toboolean(L, 1);
 		return 0;
@@ -28,12 +23,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int ShowStat(IntPtr L)
 	{
-		if (!lDLL.lua_isboolean(L, 1))
-		{
-			lDLL.lua_pushstring(L, "ShowStat: param 1 must be boolean");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isboolean(L, 1), "ShowStat", 1, "boolean");
 
 		DebugStat.Stat = lDLL.lua_toboolean(L, 1);
 		return 0;
@@ -42,12 +32,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int ShowMemAlloc(IntPtr L)
 	{
-		if (!lDLL.lua_isboolean(L, 1))
-		{
-			lDLL.lua_pushstring(L, "ShowMemAlloc: param 1 must be boolean");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isboolean(L, 1), "ShowMemAlloc", 1, "boolean");
 
 		DebugStat.Mem = lDLL.lua_toboolean(L, 1);
 		return 0;
@@ -57,18 +42,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int AddStatInfo(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "AddStatInfo: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isstring(L, 2))
-		{
-			lDLL.lua_pushstring(L, "AddStatInfo: param 2 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "AddStatInfo", 1, "string");
+		NeedParam(L, lDLL.lua_isstring(L, 2), "AddStatInfo", 2, "string");
 
 		DebugStat.Infos[lDLL.lua_tostring(L, 1)] = lDLL.lua_tostring(L, 2);
 		return 0;
@@ -107,12 +82,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int EnableIOLog(IntPtr L)
 	{
-		if (!lDLL.lua_isboolean(L, 1))
-		{
-			lDLL.lua_pushstring(L, "EnableIOLog: param 1 must be boolean");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isboolean(L, 1), "EnableIOLog", 1, "boolean");
 
 		DebugStat.IoOn = lDLL.lua_toboolean(L, 1);
 		return 0;
@@ -129,12 +99,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int EnableResLog(IntPtr L)
 	{
-		if (!lDLL.lua_isboolean(L, 1))
-		{
-			lDLL.lua_pushstring(L, "EnableResLog: param 1 must be boolean");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isboolean(L, 1), "EnableResLog", 1, "boolean");
 
 		DebugStat.ResOn = lDLL.lua_toboolean(L, 1);
 		return 0;
@@ -151,12 +116,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int EnableLuaLog(IntPtr L)
 	{
-		if (!lDLL.lua_isboolean(L, 1))
-		{
-			lDLL.lua_pushstring(L, "EnableLuaLog: param 1 must be boolean");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isboolean(L, 1), "EnableLuaLog", 1, "boolean");
 
 		DebugStat.LuaOn = lDLL.lua_toboolean(L, 1);
 		return 0;
@@ -174,12 +134,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int BeginSamp(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "BeginSamp: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "BeginSamp", 1, "string");
 
 		Profiler.BeginSample(lDLL.lua_tostring(L, 1));
 		return 0;
@@ -252,12 +207,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int UnbindUserData(IntPtr L)
 	{
-		if (!lDLL.lua_isuserdata(L, 1))
-		{
-			lDLL.lua_pushstring(L, "UnbindUserData: param 1 must be userdata");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isuserdata(L, 1), "UnbindUserData", 1, "userdata");
 
 		lStat.RemoveGameObject(lDLL.lua_touserdata(L, 1));
 		return 0;

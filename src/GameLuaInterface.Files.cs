@@ -21,12 +21,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int CreateDirectoryForFile(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "CreateDirectoryForFile: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "CreateDirectoryForFile", 1, "string");
 
 		DebugStat.LogIo("mkdir", lDLL.lua_tostring(L, 1));
 		CreateDirectoryForFile(lDLL.lua_tostring(L, 1));
@@ -44,12 +39,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int IsFileExist(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "IsFileExist: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "IsFileExist", 1, "string");
 
 		DebugStat.LogIo("exists", lDLL.lua_tostring(L, 1));
 		lDLL.lua_pushboolean(L, File.Exists(lDLL.lua_tostring(L, 1)));
@@ -60,12 +50,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int ReadFileAllContent(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "ReadFileAllContent: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "ReadFileAllContent", 1, "string");
 
 		string file = lDLL.lua_tostring(L, 1);
 		DebugStat.LogIo("read", file);
@@ -82,12 +67,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int DeleteFile(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "DeleteFile: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "DeleteFile", 1, "string");
 
 		DebugStat.LogIo("delete", lDLL.lua_tostring(L, 1));
 		File.Delete(lDLL.lua_tostring(L, 1));
@@ -98,12 +78,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int GetFileLastAccessTime(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "GetFileLastAccessTime: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "GetFileLastAccessTime", 1, "string");
 
 		DebugStat.LogIo("getatime", lDLL.lua_tostring(L, 1));
 		lDLL.lua_pushnumber(L, (File.GetLastAccessTimeUtc(lDLL.lua_tostring(L, 1)) - UnixEpoch).TotalSeconds);
@@ -113,18 +88,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetFileLastAccessTime(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetFileLastAccessTime: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isnumber(L, 2))
-		{
-			lDLL.lua_pushstring(L, "SetFileLastAccessTime: param 2 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "SetFileLastAccessTime", 1, "string");
+		NeedParam(L, lDLL.lua_isnumber(L, 2), "SetFileLastAccessTime", 2, "number");
 
 		DebugStat.LogIo("setatime", lDLL.lua_tostring(L, 1));
 		File.SetLastAccessTimeUtc(lDLL.lua_tostring(L, 1), UnixEpoch.AddSeconds(lDLL.lua_tonumber(L, 2)));
@@ -151,24 +116,9 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int downLoadUrl(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "downLoadUrl: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isstring(L, 2))
-		{
-			lDLL.lua_pushstring(L, "downLoadUrl: param 2 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isfunction(L, 3))
-		{
-			lDLL.lua_pushstring(L, "downLoadUrl: param 3 must be function");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "downLoadUrl", 1, "string");
+		NeedParam(L, lDLL.lua_isstring(L, 2), "downLoadUrl", 2, "string");
+		NeedParam(L, lDLL.lua_isfunction(L, 3), "downLoadUrl", 3, "function");
 
 		string file = lDLL.lua_tostring(L, 2);
 		Action<bool, byte[]> cb = WebCallback(L, 3, false);
@@ -194,24 +144,9 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int upLoadFile(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "upLoadFile: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isstring(L, 2))
-		{
-			lDLL.lua_pushstring(L, "upLoadFile: param 2 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isfunction(L, 3))
-		{
-			lDLL.lua_pushstring(L, "upLoadFile: param 3 must be function");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "upLoadFile", 1, "string");
+		NeedParam(L, lDLL.lua_isstring(L, 2), "upLoadFile", 2, "string");
+		NeedParam(L, lDLL.lua_isfunction(L, 3), "upLoadFile", 3, "function");
 
 		DebugStat.LogIo("read", lDLL.lua_tostring(L, 2));
 		byte[] bytes = File.ReadAllBytes(lDLL.lua_tostring(L, 2));

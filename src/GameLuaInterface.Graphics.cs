@@ -14,12 +14,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetLightmaps(IntPtr L)
 	{
-		if (!lDLL.lua_istable(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetLightmaps: param 1 must be table");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_istable(L, 1), "SetLightmaps", 1, "table");
 
 		LightmapData[] maps = new LightmapData[lDLL.lua_objlen(L, 1)];
 		for (int i = 0; i < maps.Length; i++)
@@ -35,12 +30,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetLightprobes(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetLightprobes: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "SetLightprobes", 1, "string");
 
 		LightmapSettings.lightProbes = ResCache.Load(lDLL.lua_tostring(L, 1)) as LightProbes;
 		return 0;
@@ -51,12 +41,7 @@ public partial class GameLuaInterface
 	public static int StaticBatching(IntPtr L)
 	{
 		GameObject root = Funcs.GetObj(L, 1) as GameObject;
-		if (root == null)
-		{
-			lDLL.lua_pushstring(L, "StaticBatching: param 1 must be GameObject");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, root != null, "StaticBatching", 1, "GameObject");
 
 		StaticBatchingUtility.Combine(root);
 		return 0;
@@ -67,18 +52,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int GenAlphaTexFromJPG(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "GenAlphaTexFromJPG: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isstring(L, 2))
-		{
-			lDLL.lua_pushstring(L, "GenAlphaTexFromJPG: param 2 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "GenAlphaTexFromJPG", 1, "string");
+		NeedParam(L, lDLL.lua_isstring(L, 2), "GenAlphaTexFromJPG", 2, "string");
 
 		Texture2D rgb = ReadTexture(lDLL.lua_tostring(L, 1)), alpha = ReadTexture(lDLL.lua_tostring(L, 2));
 		Texture2D tex = null;
@@ -111,25 +86,10 @@ public partial class GameLuaInterface
 	public static int SetSkinRenderBones(IntPtr L)
 	{
 		GameObject part = Funcs.GetObj(L, 1) as GameObject;
-		if (part == null)
-		{
-			lDLL.lua_pushstring(L, "SetSkinRenderBones: param 1 must be GameObject");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, part != null, "SetSkinRenderBones", 1, "GameObject");
 		GameObject skeleton = Funcs.GetObj(L, 2) as GameObject;
-		if (skeleton == null)
-		{
-			lDLL.lua_pushstring(L, "SetSkinRenderBones: param 2 must be GameObject");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_istable(L, 3))
-		{
-			lDLL.lua_pushstring(L, "SetSkinRenderBones: param 3 must be table");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, skeleton != null, "SetSkinRenderBones", 2, "GameObject");
+		NeedParam(L, lDLL.lua_istable(L, 3), "SetSkinRenderBones", 3, "table");
 		SkinnedMeshRenderer skin = part.GetComponentInChildren<SkinnedMeshRenderer>();
 		if (skin == null)
 		{
@@ -156,18 +116,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int CreateFencingMesh(IntPtr L)
 	{
-		if (!lDLL.lua_istable(L, 1))
-		{
-			lDLL.lua_pushstring(L, "CreateFencingMesh: param 1 must be table");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isnumber(L, 2))
-		{
-			lDLL.lua_pushstring(L, "CreateFencingMesh: param 2 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_istable(L, 1), "CreateFencingMesh", 1, "table");
+		NeedParam(L, lDLL.lua_isnumber(L, 2), "CreateFencingMesh", 2, "number");
 
 		Vector3[] points = new Vector3[lDLL.lua_objlen(L, 1)];
 		for (int i = 0; i < points.Length; i++)
@@ -204,12 +154,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int ScreenShot(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "ScreenShot: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "ScreenShot", 1, "string");
 
 		ScreenCapture.CaptureScreenshot(lDLL.lua_tostring(L, 1));
 		return 0;
@@ -220,20 +165,10 @@ public partial class GameLuaInterface
 	public static int LuaCutImage(IntPtr L)
 	{
 		Texture2D tex = Funcs.GetObj(L, 1) as Texture2D;
-		if (tex == null)
-		{
-			lDLL.lua_pushstring(L, "LuaCutImage: param 1 must be Texture2D");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, tex != null, "LuaCutImage", 1, "Texture2D");
 		for (int i = 2; i <= 5; i++)
 		{
-			if (!lDLL.lua_isnumber(L, i))
-			{
-				lDLL.lua_pushstring(L, "LuaCutImage: param " + i + " must be number");
-				lDLL.lua_error(L);
-				return 1;
-			}
+			NeedParam(L, lDLL.lua_isnumber(L, i), "LuaCutImage", i, "number");
 		}
 
 		int w = lDLL.lua_tointeger(L, 4), h = lDLL.lua_tointeger(L, 5);
@@ -249,18 +184,8 @@ public partial class GameLuaInterface
 	public static int SaveTex2D(IntPtr L)
 	{
 		Texture2D tex = Funcs.GetObj(L, 1) as Texture2D;
-		if (tex == null)
-		{
-			lDLL.lua_pushstring(L, "SaveTex2D: param 1 must be Texture2D");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isstring(L, 2))
-		{
-			lDLL.lua_pushstring(L, "SaveTex2D: param 2 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, tex != null, "SaveTex2D", 1, "Texture2D");
+		NeedParam(L, lDLL.lua_isstring(L, 2), "SaveTex2D", 2, "string");
 
 		File.WriteAllBytes(lDLL.lua_tostring(L, 2), tex.EncodeToPNG());
 		return 0;
@@ -270,18 +195,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int gifConvertPng(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "gifConvertPng: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isstring(L, 2))
-		{
-			lDLL.lua_pushstring(L, "gifConvertPng: param 2 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "gifConvertPng", 1, "string");
+		NeedParam(L, lDLL.lua_isstring(L, 2), "gifConvertPng", 2, "string");
 
 		StbImageSharp.ImageResult img;
 		try { img = StbImageSharp.ImageResult.FromMemory(File.ReadAllBytes(lDLL.lua_tostring(L, 1)), StbImageSharp.ColorComponents.RedGreenBlueAlpha); }

@@ -14,12 +14,7 @@ public partial class GameLuaInterface
     [LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
     public static int ProtocolStatistic(nint L)
     {
-        if (!lDLL.lua_isboolean(L, 1))
-        {
-            lDLL.lua_pushstring(L, "ProtocolStatistic: param 1 must be boolean");
-            lDLL.lua_error(L);
-            return 1;
-        }
+        NeedParam(L, lDLL.lua_isboolean(L, 1), "ProtocolStatistic", 1, "boolean");
         m_bProtoStaticEnable = lDLL.lua_toboolean(L, 1);
         if (!m_bProtoStaticEnable)
         {

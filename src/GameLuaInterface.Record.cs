@@ -10,12 +10,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int RecordProtocolBegin(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "RecordProtocolBegin: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "RecordProtocolBegin", 1, "string");
 
 		string file = lDLL.lua_tostring(L, 1);
 		DebugStat.LogIo("write", file);
@@ -31,18 +26,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int RecordProtocol(IntPtr L)
 	{
-		if (!lDLL.lua_isnumber(L, 1))
-		{
-			lDLL.lua_pushstring(L, "RecordProtocol: param 1 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isstring(L, 2))
-		{
-			lDLL.lua_pushstring(L, "RecordProtocol: param 2 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isnumber(L, 1), "RecordProtocol", 1, "number");
+		NeedParam(L, lDLL.lua_isstring(L, 2), "RecordProtocol", 2, "string");
 
 		BinaryWriter w = ProtoRecorder.Writer;
 		if (w == null) return 0;
@@ -72,12 +57,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int ReplayProtocolBegin(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "ReplayProtocolBegin: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "ReplayProtocolBegin", 1, "string");
 
 		ProtoRecorder.Reader?.Dispose();
 		DebugStat.LogIo("read", lDLL.lua_tostring(L, 1));
@@ -134,18 +114,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int ReportProtocolRecord(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "ReportProtocolRecord: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isfunction(L, 2))
-		{
-			lDLL.lua_pushstring(L, "ReportProtocolRecord: param 2 must be function");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "ReportProtocolRecord", 1, "string");
+		NeedParam(L, lDLL.lua_isfunction(L, 2), "ReportProtocolRecord", 2, "function");
 
 		DebugStat.LogIo("read", ProtoRecorder.LastFile);
 		byte[] bytes = File.ReadAllBytes(ProtoRecorder.LastFile);

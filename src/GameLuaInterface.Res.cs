@@ -14,12 +14,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetDefaultSyncIO(IntPtr L)
 	{
-		if (!lDLL.lua_isboolean(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetDefaultSyncIO: param 1 must be boolean");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isboolean(L, 1), "SetDefaultSyncIO", 1, "boolean");
 
 		ResCache.SyncIO = lDLL.lua_toboolean(L, 1);
 		return 0;
@@ -28,12 +23,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetDefaultCreateImmidiate(IntPtr L)
 	{
-		if (!lDLL.lua_isboolean(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetDefaultCreateImmidiate: param 1 must be boolean");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isboolean(L, 1), "SetDefaultCreateImmidiate", 1, "boolean");
 
 		ResCache.CreateImmediate = lDLL.lua_toboolean(L, 1);
 		return 0;
@@ -43,12 +33,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetLoadTimeLimit(IntPtr L)
 	{
-		if (!lDLL.lua_isnumber(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetLoadTimeLimit: param 1 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isnumber(L, 1), "SetLoadTimeLimit", 1, "number");
 
 		ResCache.TimeLimitMs = lDLL.lua_tonumber(L, 1);
 		return 0;
@@ -57,12 +42,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetCreateImmidiateThreshold(IntPtr L)
 	{
-		if (!lDLL.lua_isnumber(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetCreateImmidiateThreshold: param 1 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isnumber(L, 1), "SetCreateImmidiateThreshold", 1, "number");
 
 		ResCache.ImmediateThreshold = lDLL.lua_tointeger(L, 1);
 		return 0;
@@ -72,12 +52,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetResDelay(IntPtr L)
 	{
-		if (!lDLL.lua_isnumber(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetResDelay: param 1 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isnumber(L, 1), "SetResDelay", 1, "number");
 
 		ResCache.Delay = lDLL.lua_tonumber(L, 1);
 		return 0;
@@ -95,18 +70,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int LuaAsyncLoadResource(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "AsyncLoad: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isfunction(L, 2))
-		{
-			lDLL.lua_pushstring(L, "AsyncLoad: param 2 must be function");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "AsyncLoad", 1, "string");
+		NeedParam(L, lDLL.lua_isfunction(L, 2), "AsyncLoad", 2, "function");
 
 		string path = lDLL.lua_tostring(L, 1);
 		Action<Object> cb = LoadCallback(L, 2);
@@ -130,12 +95,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int LuaSyncLoadResource(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SyncLoad: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "SyncLoad", 1, "string");
 
 		lStat.addGameObject2Lua(L, ResCache.Load(lDLL.lua_tostring(L, 1)));
 		return 1;
@@ -161,12 +121,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetFileLoaderLowPriority(IntPtr L)
 	{
-		if (!lDLL.lua_isboolean(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetFileLoaderLowPriority: param 1 must be boolean");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isboolean(L, 1), "SetFileLoaderLowPriority", 1, "boolean");
 
 		ResCache.LowPriority = lDLL.lua_toboolean(L, 1);
 		return 0;
@@ -176,12 +131,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int FindResCache(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "FindResCache: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "FindResCache", 1, "string");
 
 		lStat.addGameObject2Lua(L, ResCache.Find(lDLL.lua_tostring(L, 1)), "GameObject");
 		return 1;
@@ -191,19 +141,9 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int AddResCache(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "AddResCache: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "AddResCache", 1, "string");
 		GameObject go = Funcs.GetObj(L, 2) as GameObject;
-		if (go == null)
-		{
-			lDLL.lua_pushstring(L, "AddResCache: param 2 must be GameObject");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, go != null, "AddResCache", 2, "GameObject");
 
 		ResCache.Add(lDLL.lua_tostring(L, 1), go);
 		return 0;
@@ -233,12 +173,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetMaxResCacheCount(IntPtr L)
 	{
-		if (!lDLL.lua_isnumber(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetMaxResCacheCount: param 1 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isnumber(L, 1), "SetMaxResCacheCount", 1, "number");
 
 		ResCache.MaxCount = lDLL.lua_tointeger(L, 1);
 		return 0;
@@ -248,12 +183,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetMaxResCacheTime(IntPtr L)
 	{
-		if (!lDLL.lua_isnumber(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetMaxResCacheTime: param 1 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isnumber(L, 1), "SetMaxResCacheTime", 1, "number");
 
 		ResCache.MaxTime = (float)lDLL.lua_tonumber(L, 1);
 		return 0;
@@ -281,12 +211,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int LoadTexture(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "LoadTexture: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "LoadTexture", 1, "string");
 
 		string file = lDLL.lua_tostring(L, 1);
 		Object cached;

@@ -24,12 +24,7 @@ public partial class GameLuaInterface
     [LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
     public static int SetTimeZoneBias(nint L)
     {
-        if (!lDLL.lua_isnumber(L, 1))
-        {
-            lDLL.lua_pushstring(L, "SetTimeZoneBias: param 1 must be number");
-            lDLL.lua_error(L);
-            return 1;
-        }
+        NeedParam(L, lDLL.lua_isnumber(L, 1), "SetTimeZoneBias", 1, "number");
         ECGameInst.Instance.TimeMgr.TimeZoneBias = lDLL.lua_tointeger(L, 1);
         return 0;
     }

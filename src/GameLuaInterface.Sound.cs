@@ -12,24 +12,9 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int RequestFx(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "RequestFx: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_istable(L, 2))
-		{
-			lDLL.lua_pushstring(L, "RequestFx: param 2 must be Vector3");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isnumber(L, 3))
-		{
-			lDLL.lua_pushstring(L, "RequestFx: param 3 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "RequestFx", 1, "string");
+		NeedParam(L, lDLL.lua_istable(L, 2), "RequestFx", 2, "Vector3");
+		NeedParam(L, lDLL.lua_isnumber(L, 3), "RequestFx", 3, "number");
 
 		FxOne fx = FxCacheMan.Instance.RequestFx(lDLL.lua_tostring(L, 1), FxCacheMan.lodLevel);
 		if (fx != null)
@@ -45,18 +30,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int RequestSound(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "RequestSound: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_istable(L, 2))
-		{
-			lDLL.lua_pushstring(L, "RequestSound: param 2 must be Vector3");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "RequestSound", 1, "string");
+		NeedParam(L, lDLL.lua_istable(L, 2), "RequestSound", 2, "Vector3");
 
 		lStat.addGameObject2Lua(L, SoundMan.Play(lDLL.lua_tostring(L, 1), lStat.ReadVector3FromLua(L, 2)), "AudioSource");
 		return 1;
@@ -72,12 +47,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetSoundMute(IntPtr L)
 	{
-		if (!lDLL.lua_isboolean(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetSoundMute: param 1 must be boolean");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isboolean(L, 1), "SetSoundMute", 1, "boolean");
 
 		AudioListener.volume = lDLL.lua_toboolean(L, 1) ? 0f : 1f;
 		return 0;
@@ -87,12 +57,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int SetSoundMaxCount(IntPtr L)
 	{
-		if (!lDLL.lua_isnumber(L, 1))
-		{
-			lDLL.lua_pushstring(L, "SetSoundMaxCount: param 1 must be number");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isnumber(L, 1), "SetSoundMaxCount", 1, "number");
 
 		SoundMan.MaxCount = lDLL.lua_tointeger(L, 1);
 		return 0;
@@ -102,12 +67,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int CheckSkillGfx(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "CheckSkillGfx: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "CheckSkillGfx", 1, "string");
 
 		lDLL.lua_pushboolean(L, ResCache.Load(lDLL.lua_tostring(L, 1)) != null);
 		return 1;

@@ -13,18 +13,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int Equals(IntPtr L)
 	{
-		if (!lDLL.lua_isuserdata(L, 1))
-		{
-			lDLL.lua_pushstring(L, "Equals: param 1 must be userdata");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_isuserdata(L, 2))
-		{
-			lDLL.lua_pushstring(L, "Equals: param 2 must be userdata");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isuserdata(L, 1), "Equals", 1, "userdata");
+		NeedParam(L, lDLL.lua_isuserdata(L, 2), "Equals", 2, "userdata");
 
 		// Two userdata of one C# object are different Lua values; this compares the objects.
 		lDLL.lua_pushboolean(L, object.Equals(Funcs.GetObj(L, 1), Funcs.GetObj(L, 2)));
@@ -34,18 +24,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int Distance(IntPtr L)
 	{
-		if (!lDLL.lua_istable(L, 1))
-		{
-			lDLL.lua_pushstring(L, "Distance: param 1 must be Vector3");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_istable(L, 2))
-		{
-			lDLL.lua_pushstring(L, "Distance: param 2 must be Vector3");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_istable(L, 1), "Distance", 1, "Vector3");
+		NeedParam(L, lDLL.lua_istable(L, 2), "Distance", 2, "Vector3");
 
 		lDLL.lua_pushnumber(L, Vector3.Distance(lStat.ReadVector3FromLua(L, 1), lStat.ReadVector3FromLua(L, 2)));
 		return 1;
@@ -55,18 +35,8 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int DistanceH(IntPtr L)
 	{
-		if (!lDLL.lua_istable(L, 1))
-		{
-			lDLL.lua_pushstring(L, "DistanceH: param 1 must be Vector3");
-			lDLL.lua_error(L);
-			return 1;
-		}
-		if (!lDLL.lua_istable(L, 2))
-		{
-			lDLL.lua_pushstring(L, "DistanceH: param 2 must be Vector3");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_istable(L, 1), "DistanceH", 1, "Vector3");
+		NeedParam(L, lDLL.lua_istable(L, 2), "DistanceH", 2, "Vector3");
 
 		Vector3 a = lStat.ReadVector3FromLua(L, 1);
 		Vector3 b = lStat.ReadVector3FromLua(L, 2);
@@ -80,12 +50,7 @@ public partial class GameLuaInterface
 	{
 		for (int i = 1; i <= 3; i++)
 		{
-			if (!lDLL.lua_isnumber(L, i))
-			{
-				lDLL.lua_pushstring(L, "Lerp: param " + i + " must be number");
-				lDLL.lua_error(L);
-				return 1;
-			}
+			NeedParam(L, lDLL.lua_isnumber(L, i), "Lerp", i, "number");
 		}
 
 		// t is clamped to 0..1.
@@ -97,12 +62,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int Utf8ToUnicode(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "Utf8ToUnicode: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "Utf8ToUnicode", 1, "string");
 
 		byte[] bytes = Encoding.Unicode.GetBytes(Encoding.UTF8.GetString(lDLL.lua_tolstring(L, 1)));
 		lDLL.lua_pushlstring(L, bytes, bytes.Length);
@@ -113,12 +73,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int UnicodeToUtf8(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "UnicodeToUtf8: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "UnicodeToUtf8", 1, "string");
 
 		byte[] bytes = Encoding.UTF8.GetBytes(Encoding.Unicode.GetString(lDLL.lua_tolstring(L, 1)));
 		lDLL.lua_pushlstring(L, bytes, bytes.Length);
@@ -144,12 +99,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int md5(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "md5: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "md5", 1, "string");
 
 		lDLL.lua_pushstring(L, Convert.ToHexStringLower(MD5.HashData(lDLL.lua_tolstring(L, 1))));
 		return 1;
@@ -158,12 +108,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int Base64Encode(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "Base64Encode: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "Base64Encode", 1, "string");
 
 		lDLL.lua_pushstring(L, Convert.ToBase64String(lDLL.lua_tolstring(L, 1)));
 		return 1;
@@ -173,12 +118,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int Base64Decode(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "Base64Decode: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "Base64Decode", 1, "string");
 
 		byte[] bytes = Convert.FromBase64String(lDLL.lua_tostring(L, 1));
 		lDLL.lua_pushlstring(L, bytes, bytes.Length);
@@ -189,12 +129,7 @@ public partial class GameLuaInterface
 	public static int OctetsBase64Encode(IntPtr L)
 	{
 		GNET.Common.Octets os = Funcs.GetObj(L, 1) as GNET.Common.Octets;
-		if (os == null)
-		{
-			lDLL.lua_pushstring(L, "OctetsBase64Encode: param 1 must be Octets");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, os != null, "OctetsBase64Encode", 1, "Octets");
 
 		lDLL.lua_pushstring(L, Convert.ToBase64String(os.buffer(), 0, os.size()));
 		return 1;
@@ -203,12 +138,7 @@ public partial class GameLuaInterface
 	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	public static int OctetsBase64Decode(IntPtr L)
 	{
-		if (!lDLL.lua_isstring(L, 1))
-		{
-			lDLL.lua_pushstring(L, "OctetsBase64Decode: param 1 must be string");
-			lDLL.lua_error(L);
-			return 1;
-		}
+		NeedParam(L, lDLL.lua_isstring(L, 1), "OctetsBase64Decode", 1, "string");
 
 		byte[] data = Convert.FromBase64String(lDLL.lua_tostring(L, 1));
 		lStat.addGameObject2Lua(L, new GNET.Common.Octets(data, 0, data.Length), "Octets");
